@@ -2,6 +2,7 @@ using System;
 using System.Windows.Forms;
 using WebWindow;
 using System.Threading.Tasks;
+using static WebSendMessage.WebSendMessage;
 
 namespace WebSendMessage {
     public partial class RetuenMessageMultiWinMode : Form {
@@ -56,9 +57,8 @@ namespace WebSendMessage {
 
             try {
                 // Expected format is "kind\npayload", e.g. "NowTitle\nHome" raises Title with
-                // "Home". Only the second line is passed on, so a payload containing '\n' arrives
-                // cut at its first line break.
-                ms = msg.Split(new char[] { '\n' });
+                // "Home". The payload is the rest of the text, line breaks included.
+                ms = msg.Split(new char[] { '\n' }, 2);
 
                 // The kind must match a MultiWinMode name exactly, or Enum.Parse throws. Numeric
                 // text also parses, and a value with no case here is dropped silently.
