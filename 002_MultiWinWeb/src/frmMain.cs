@@ -2130,7 +2130,7 @@ namespace MultiWinWeb
 
                                 int i;
                                 int.TryParse(sg[2], out i);
-                                if (i <= 0 || i >= this.hExe.Length)
+                                if (i <= 0 || i > this.hExe.Length)
                                 {
                                     this.wsm.MultiWinMessageNowURL(this.rHandle, this.menuUrl.Text.Trim());
                                     break;
@@ -2161,7 +2161,7 @@ namespace MultiWinWeb
 
                                 int i;
                                 int.TryParse(sg[2], out i);
-                                if (0 < i && i < this.hExe.Length)
+                                if (0 < i && i <= this.hExe.Length)
                                 {
                                     wsm.WebMessageHtmlGet(hExe[i - 1], this.Handle);
                                 }
@@ -2190,7 +2190,7 @@ namespace MultiWinWeb
 
                                 int i;
                                 int.TryParse(sg[2], out i);
-                                if (0 < i && i < this.hExe.Length)
+                                if (0 < i && i <= this.hExe.Length)
                                 {
                                     wsm.WebMessageTitleGet(hExe[i - 1], this.Handle);
                                 }
@@ -2217,7 +2217,7 @@ namespace MultiWinWeb
 
                                 int i;
                                 int.TryParse(sg[2], out i);
-                                if (0 < i && i < this.hExe.Length)
+                                if (0 < i && i <= this.hExe.Length)
                                 {
                                     wsm.WebMessagePageCompGet(hExe[i - 1], this.Handle);
                                 }
@@ -2245,7 +2245,7 @@ namespace MultiWinWeb
 
                                 int i;
                                 int.TryParse(sg[2], out i);
-                                if (0 < i && i < this.hExe.Length)
+                                if (0 < i && i <= this.hExe.Length)
                                 {
                                     wsm.WebMessageJavaScriptGet(hExe[i - 1], this.Handle, sg[3]);
                                 }
