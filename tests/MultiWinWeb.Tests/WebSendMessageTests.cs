@@ -6,20 +6,23 @@ using Xunit;
 
 namespace MultiWinWeb.Tests
 {
+    /// <summary>
+    /// A form that keeps the last message text it got through WebSendMessage.
+    /// </summary>
+    internal class Receiver : Form
+    {
+        public volatile string Received;
+        readonly WebSendMessage.WebSendMessage wsm = new WebSendMessage.WebSendMessage();
+        protected override void WndProc(ref Message m)
+        {
+            base.WndProc(ref m);
+            string s = wsm.GetMessage(ref m);
+            if (s != "") { Received = s; }
+        }
+    }
+
     public class WebSendMessageTests
     {
-        class Receiver : Form
-        {
-            public string Text1;
-            readonly WebSendMessage.WebSendMessage wsm = new WebSendMessage.WebSendMessage();
-            protected override void WndProc(ref Message m)
-            {
-                base.WndProc(ref m);
-                string s = wsm.GetMessage(ref m);
-                if (s != "") { Text1 = s; }
-            }
-        }
-
         internal static bool Pump(Func<bool> done, int seconds = 10)
         {
             var sw = Stopwatch.StartNew();
@@ -39,8 +42,8 @@ namespace MultiWinWeb.Tests
                 f.Show();
                 string text = "JavaScript\nvar a = 1;\r\nvar b = 'ü';\n" + new string('x', 5000);
                 new WebSendMessage.WebSendMessage().Send(f.Handle, text);
-                Assert.True(Pump(() => f.Text1 != null));
-                Assert.Equal(text, f.Text1);
+                Assert.True(Pump(() => f.Received != null));
+                Assert.Equal(text, f.Received);
             }
         }
 

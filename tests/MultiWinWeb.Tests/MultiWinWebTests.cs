@@ -1,0 +1,212 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Xml.Linq;
+using System.Xml.Serialization;
+using Xunit;
+using static MultiWinWeb.Tests.WebSendMessageTests;
+
+namespace MultiWinWeb.Tests
+{
+    /// <summary>
+    /// MultiWinWeb.exe as a user starts it: options and addresses on the command line, asked
+    /// through WebSendMessage with the handle it writes into MultiWinWeb.xml.
+    /// </summary>
+    public class MultiWinWebTests : IClassFixture<MultiWinWebTests.Shared>
+    {
+        static readonly string Bin = Path.GetDirectoryName(typeof(MultiWinWebTests).Assembly.Location);
+        static readonly string XmlPath = Path.Combine(Bin, "MultiWinWeb.xml");
+        static readonly string Pages = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "MultiWinWebTests-" + Process.GetCurrentProcess().Id)).FullName;
+        static readonly string A = Page("a", "<title>PageA</title>"), B = Page("b", "<title>PageB</title>"), C = Page("c", "<title>PageC</title>");
+        // Every load of R gets a new title, so a reload shows.
+        static readonly string R = Page("r", "<script>document.title = 'PageR ' + Math.random();</script>");
+
+        static string Page(string name, string head)
+        {
+            string path = Path.Combine(Pages, name + ".html");
+            File.WriteAllText(path, "<html><head>" + head + "</head><body>" + name + "</body></html>");
+            return new Uri(path).AbsoluteUri;
+        }
+
+        static WebSendMessage.parameter ReadXml()
+        {
+            try
+            {
+                using (var s = File.OpenRead(XmlPath))
+                    return (WebSendMessage.parameter)new XmlSerializer(typeof(WebSendMessage.parameter)).Deserialize(s);
+            }
+            catch { return new WebSendMessage.parameter(); }  // missing or being written
+        }
+
+        /// <summary>A started MultiWinWeb.exe and its ChildWebView2.exe children; Dispose kills them all.</summary>
+        public class App : IDisposable
+        {
+            public readonly Process Main;
+            public readonly List<Process> Children = new List<Process>();
+            public readonly WebSendMessage.parameter Xml;
+            readonly WebSendMessage.WebSendMessage wsm = new WebSendMessage.WebSendMessage();
+
+            public App(string args)
+            {
+                File.Delete(XmlPath);
+                Main = Process.Start(Path.Combine(Bin, "MultiWinWeb.exe"), args);
+                try
+                {
+                    WebSendMessage.parameter x = null;
+                    Assert.True(Pump(() => (x = ReadXml()).HandleMain != 0, 60), "no HandleMain in MultiWinWeb.xml");
+                    Xml = x;
+                    // The tiles are started before the handles are written; they are the children now.
+                    foreach (string dir in Directory.GetDirectories("/proc"))
+                    {
+                        try
+                        {
+                            string stat = File.ReadAllText(dir + "/stat");
+                            if (stat.Substring(stat.LastIndexOf(')') + 2).Split(' ')[1] == Main.Id.ToString())
+                                Children.Add(Process.GetProcessById(int.Parse(Path.GetFileName(dir))));
+                        }
+                        catch { }
+                    }
+                    Assert.True(Pump(() => Ask("MultiWinSendStartupComp") == "True", 30), "start-up did not complete");
+                }
+                catch { Dispose(); throw; }
+            }
+
+            public void Send(string text) => wsm.Send((IntPtr)Xml.HandleMain, text);
+
+            /// <summary>Sends mode, the answer window's handle, then fields; gives the answer, or null after 5 s.</summary>
+            public string Ask(string mode, string fields = null)
+            {
+                using (var r = new WebSendMessage.RetuenMessageMultiWinMode())
+                {
+                    string answer = null;
+                    WebWindow.stringEventHandler got = (s, e) => answer = e.Data;
+                    r.Title += got; r.URL += got; r.JavaScript += got; r.StartupComp += got; r.ChildWebHandle += got;
+                    r.Show();
+                    Send(mode + "\n" + (uint)r.Handle + (fields == null ? "" : "\n" + fields));
+                    Pump(() => answer != null, 5);
+                    return answer;
+                }
+            }
+
+            public string Title(int tile) => Ask("MultiWinGetTitle", tile.ToString());
+            public string Url(int tile) => Ask("MultiWinGetNowURL", tile.ToString());
+            public string Js(int tile, string script) => Ask("MultiWinGetJS", tile + "\n" + script);
+
+            public void Dispose()
+            {
+                foreach (Process p in Children.Concat(new[] { Main }))
+                {
+                    try { if (!p.HasExited) { p.Kill(); p.WaitForExit(5000); } } catch { }
+                }
+            }
+        }
+
+        /// <summary>One start for the cases that only look: three tiles, a registered and an automatic script.</summary>
+        public class Shared : App
+        {
+            public Shared() : base("V=1,3 JS=nj,document.body.id=document.title JSA=na,document.body.className=document.title " + A + " " + B + " " + C) { }
+        }
+
+        readonly Shared shared;
+        public MultiWinWebTests(Shared shared) { this.shared = shared; }
+
+        [Fact]
+        public void Start_ShowsEveryTile_AndGetTitleAnswersEachOne_TheLastIncluded()
+        {
+            string t = null;
+            Assert.True(Pump(() => (t = shared.Title(1)) == "PageA", 15), "tile 1: " + t);
+            Assert.True(Pump(() => (t = shared.Title(2)) == "PageB", 15), "tile 2: " + t);
+            Assert.True(Pump(() => (t = shared.Title(3)) == "PageC", 15), "tile 3: " + t);
+            Assert.Equal("Error Index - 4", shared.Title(4));
+        }
+
+        [Fact]
+        public void Options_SetTheGrid_AndGiveEveryTileTheScripts()
+        {
+            // V=1,3: three tiles, in the xml and in the MultiWinSendChildWebHandle answer.
+            Assert.Equal(3, shared.Xml.HandleChild.Length);
+            Assert.Equal(1, shared.Xml.nowRow);
+            Assert.Equal(3, shared.Xml.nowCol);
+            Assert.Equal(string.Join(",", shared.Xml.HandleChild), shared.Ask("MultiWinSendChildWebHandle"));
+
+            string[] titles = { "PageA", "PageB", "PageC" };
+            for (int tile = 1; tile <= 3; tile++)
+            {
+                // JSA= runs by itself after the load; JS= is only registered and has not run.
+                string cls = null;
+                Assert.True(Pump(() => (cls = shared.Js(tile, "document.body.className")) == titles[tile - 1], 15), "JSA, tile " + tile + ": " + cls);
+                Assert.Equal("", shared.Js(tile, "document.body.id"));
+            }
+        }
+
+        [Fact]
+        public void Navigate0_LoadsTheAddressInEveryTile_AndUF1BringsATileBackToIt()
+        {
+            using (var app = new App("V=1,2 UF=1 " + A + " " + B))
+            {
+                string t = null;
+                Assert.True(Pump(() => app.Title(1) == "PageA" && app.Title(2) == "PageB", 15), "pages not loaded");
+                app.Send("Navigate\n0\n" + R);
+                for (int tile = 1; tile <= 2; tile++)
+                {
+                    Assert.True(Pump(() => app.Url(tile) == R && (t = app.Title(tile)).StartsWith("PageR "), 15), "tile " + tile + ": " + t);
+                }
+                // The Left arrow in a tile's view goes back (ucWeb.web_PreviewKeyDown), past the url
+                // setter; with UF=1 the tile then loads its pinned address again: R, with a new title.
+                for (int tile = 1; tile <= 2; tile++)
+                {
+                    string before = app.Title(tile);
+                    using (var key = Process.Start("xdotool", "key --window " + app.Xml.HandleChild[tile - 1] + " Left"))
+                        key.WaitForExit();
+                    Assert.True(Pump(() => (t = app.Title(tile)) != before && t.StartsWith("PageR ") && app.Url(tile) == R, 15), "tile " + tile + " after going back: " + t);
+                }
+            }
+        }
+
+        [Fact]
+        public void MultiWinClose_SavesTheBounds_ClearsTheHandles_AndEnds()
+        {
+            using (var app = new App("V=1,1 " + A))
+            {
+                app.Send("MultiWinClose");
+                Assert.True(app.Main.WaitForExit(20000), "MultiWinWeb.exe still runs");
+                Assert.All(app.Children, c => Assert.True(c.WaitForExit(10000), "a tile still runs"));
+
+                WebSendMessage.parameter p = ReadXml();
+                Assert.Equal(0u, p.HandleMain);
+                Assert.Empty(p.HandleChild);
+                XElement pos = XDocument.Load(XmlPath).Root.Element("WinPos");
+                Assert.True((int)pos.Element("Width") > 0 && (int)pos.Element("Height") > 0, "WinPos: " + pos);
+            }
+        }
+
+        [Fact]
+        public void ClipboardAuto_PutsACopiedAddressIntoTheFirstEmptyTile()
+        {
+            using (var app = new App("C=1 V=1,3 " + A))
+            {
+                Assert.True(Pump(() => app.Url(1) == A, 15), "tile 1 not loaded");
+                var xclip = Process.Start(new ProcessStartInfo("xclip", "-quiet -selection clipboard") { UseShellExecute = false, RedirectStandardInput = true });
+                try
+                {
+                    xclip.StandardInput.Write(C);
+                    xclip.StandardInput.Close();
+                    // Titles only while the copy is handled: MultiWinGetNowURL shares the answer
+                    // slot that frmMain uses to find the empty tile.
+                    string t = null;
+                    Assert.True(Pump(() => (t = app.Title(2)) == "PageC", 20), "tile 2: " + t);
+                    Assert.Equal(C, app.Url(2));
+                    Assert.Equal(A, app.Url(1));
+                    Assert.Equal("about:blank", app.Url(3));
+                }
+                finally
+                {
+                    try { xclip.Kill(); } catch { }
+                    xclip.WaitForExit(5000);
+                }
+            }
+        }
+    }
+}
