@@ -5,7 +5,7 @@ set -euo pipefail
 cd "$(dirname "$0")"
 
 need=()
-for p in mono-devel xvfb xauth xclip gcc make libx11-dev libxfixes-dev; do
+for p in mono-devel xvfb xauth xclip xdotool gcc make libx11-dev libxfixes-dev; do
     dpkg -s "$p" >/dev/null 2>&1 || need+=("$p")
 done
 if [ ${#need[@]} -gt 0 ]; then
