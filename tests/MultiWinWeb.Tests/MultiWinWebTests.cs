@@ -44,7 +44,7 @@ namespace MultiWinWeb.Tests
         public class App : IDisposable
         {
             public readonly Process Main;
-            public readonly List<Process> Children = new List<Process>();
+            public readonly List<int> Children = new List<int>();
             public readonly WebSendMessage.parameter Xml;
             readonly WebSendMessage.WebSendMessage wsm = new WebSendMessage.WebSendMessage();
 
@@ -60,13 +60,9 @@ namespace MultiWinWeb.Tests
                     // The tiles are started before the handles are written; they are the children now.
                     foreach (string dir in Directory.GetDirectories("/proc"))
                     {
-                        try
-                        {
-                            string stat = File.ReadAllText(dir + "/stat");
-                            if (stat.Substring(stat.LastIndexOf(')') + 2).Split(' ')[1] == Main.Id.ToString())
-                                Children.Add(Process.GetProcessById(int.Parse(Path.GetFileName(dir))));
-                        }
-                        catch { }
+                        int pid;
+                        if (int.TryParse(Path.GetFileName(dir), out pid) && Stat(pid)?.Split(' ')[1] == Main.Id.ToString())
+                            Children.Add(pid);
                     }
                     Assert.True(Pump(() => Ask("MultiWinSendStartupComp") == "True", 30), "start-up did not complete");
                 }
@@ -94,19 +90,40 @@ namespace MultiWinWeb.Tests
             public string Url(int tile) => Ask("MultiWinGetNowURL", tile.ToString());
             public string Js(int tile, string script) => Ask("MultiWinGetJS", tile + "\n" + script);
 
+            /// <summary>/proc/pid/stat after the name: state, ppid, ...; null when there is no such process.</summary>
+            static string Stat(int pid)
+            {
+                try { string s = File.ReadAllText("/proc/" + pid + "/stat"); return s.Substring(s.LastIndexOf(')') + 2); }
+                catch { return null; }
+            }
+
+            /// <summary>Mono's Process cannot wait for a process it did not start, so /proc tells.</summary>
+            public static bool TileRuns(int pid)
+            {
+                string s = Stat(pid);
+                try { return s != null && s[0] != 'Z' && File.ReadAllText("/proc/" + pid + "/cmdline").Contains("ChildWebView2.exe"); }
+                catch { return false; }
+            }
+
             public void Dispose()
             {
-                foreach (Process p in Children.Concat(new[] { Main }))
+                try { if (!Main.HasExited) { Main.Kill(); Main.WaitForExit(5000); } } catch { }
+                foreach (int pid in Children)
                 {
-                    try { if (!p.HasExited) { p.Kill(); p.WaitForExit(5000); } } catch { }
+                    try { if (TileRuns(pid)) Process.GetProcessById(pid).Kill(); } catch { }
                 }
             }
         }
 
         /// <summary>One start for the cases that only look: three tiles, a registered and an automatic script.</summary>
-        public class Shared : App
+        public class Shared : App, IDisposable
         {
             public Shared() : base("V=1,3 JS=nj,document.body.id=document.title JSA=na,document.body.className=document.title " + A + " " + B + " " + C) { }
+            public new void Dispose()  // runs after the last case: the pages go too
+            {
+                base.Dispose();
+                try { Directory.Delete(Pages, true); } catch { }
+            }
         }
 
         readonly Shared shared;
@@ -151,7 +168,7 @@ namespace MultiWinWeb.Tests
                 app.Send("Navigate\n0\n" + R);
                 for (int tile = 1; tile <= 2; tile++)
                 {
-                    Assert.True(Pump(() => app.Url(tile) == R && (t = app.Title(tile)).StartsWith("PageR "), 15), "tile " + tile + ": " + t);
+                    Assert.True(Pump(() => app.Url(tile) == R && (t = app.Title(tile) ?? "").StartsWith("PageR "), 15), "tile " + tile + ": " + t);
                 }
                 // The Left arrow in a tile's view goes back (ucWeb.web_PreviewKeyDown), past the url
                 // setter; with UF=1 the tile then loads its pinned address again: R, with a new title.
@@ -160,7 +177,7 @@ namespace MultiWinWeb.Tests
                     string before = app.Title(tile);
                     using (var key = Process.Start("xdotool", "key --window " + app.Xml.HandleChild[tile - 1] + " Left"))
                         key.WaitForExit();
-                    Assert.True(Pump(() => (t = app.Title(tile)) != before && t.StartsWith("PageR ") && app.Url(tile) == R, 15), "tile " + tile + " after going back: " + t);
+                    Assert.True(Pump(() => (t = app.Title(tile) ?? "") != before && t.StartsWith("PageR ") && app.Url(tile) == R, 15), "tile " + tile + " after going back: " + t);
                 }
             }
         }
@@ -172,7 +189,8 @@ namespace MultiWinWeb.Tests
             {
                 app.Send("MultiWinClose");
                 Assert.True(app.Main.WaitForExit(20000), "MultiWinWeb.exe still runs");
-                Assert.All(app.Children, c => Assert.True(c.WaitForExit(10000), "a tile still runs"));
+                Assert.Single(app.Children);
+                Assert.True(Pump(() => !app.Children.Any(App.TileRuns), 10), "the tile still runs");
 
                 WebSendMessage.parameter p = ReadXml();
                 Assert.Equal(0u, p.HandleMain);
@@ -188,13 +206,14 @@ namespace MultiWinWeb.Tests
             using (var app = new App("C=1 V=1,3 " + A))
             {
                 Assert.True(Pump(() => app.Url(1) == A, 15), "tile 1 not loaded");
-                var xclip = Process.Start(new ProcessStartInfo("xclip", "-quiet -selection clipboard") { UseShellExecute = false, RedirectStandardInput = true });
+                var xclip = Process.Start(new ProcessStartInfo("xclip", "-quiet -selection clipboard") { UseShellExecute = false, RedirectStandardInput = true, RedirectStandardError = true });
                 try
                 {
+                    xclip.BeginErrorReadLine();  // -quiet keeps it in the foreground, reporting each request
                     xclip.StandardInput.Write(C);
                     xclip.StandardInput.Close();
-                    // Titles only while the copy is handled: MultiWinGetNowURL shares the answer
-                    // slot that frmMain uses to find the empty tile.
+                    // Asked by title while the copy is handled: a MultiWinGetNowURL answer would land
+                    // in GetChildURL, which frmMain's own search for the empty tile is reading.
                     string t = null;
                     Assert.True(Pump(() => (t = app.Title(2)) == "PageC", 20), "tile 2: " + t);
                     Assert.Equal(C, app.Url(2));

@@ -21,6 +21,11 @@ namespace ChildWebView2 {
 			this.Controls.Add(web);
 		}
 
+		protected override void OnFormClosed(FormClosedEventArgs e) {
+			web.ucWeb_unLoad();
+			base.OnFormClosed(e);
+		}
+
 		protected override void WndProc(ref Message m) {
 			base.WndProc(ref m);
 			try {
