@@ -19,6 +19,7 @@ namespace MultiWinWeb.Tests
         static readonly string Bin = Path.GetDirectoryName(typeof(MultiWinWebTests).Assembly.Location);
         static readonly string XmlPath = Path.Combine(Bin, "MultiWinWeb.xml");
         static readonly string Pages = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "MultiWinWebTests-" + Process.GetCurrentProcess().Id)).FullName;
+        static readonly string Asc = Path.Combine(Pages, "asc.txt");
         static readonly string A = Page("a", "<title>PageA</title>"), B = Page("b", "<title>PageB</title>"), C = Page("c", "<title>PageC</title>");
         // Every load of R gets a new title, so a reload shows.
         static readonly string R = Page("r", "<script>document.title = 'PageR ' + Math.random();</script>");
@@ -115,10 +116,11 @@ namespace MultiWinWeb.Tests
             }
         }
 
-        /// <summary>One start for the cases that only look: three tiles, a registered and an automatic script.</summary>
+        /// <summary>One start for the cases that only look: three tiles, a registered and an automatic script, a plug-in.</summary>
         public class Shared : App, IDisposable
         {
-            public Shared() : base("V=1,3 JS=nj,document.body.id=document.title JSA=na,document.body.className=document.title " + A + " " + B + " " + C) { }
+            public Shared() : base("V=1,3 JS=nj,document.body.id=document.title JSA=na,document.body.className=document.title " + A + " " + B + " " + C
+                + " ASC=" + typeof(SubsetPlugin).Assembly.Location + "," + typeof(SubsetPlugin).FullName + ",web,Record," + Asc + ",loaded") { }
             public new void Dispose()  // runs after the last case: the pages go too
             {
                 base.Dispose();
@@ -156,6 +158,8 @@ namespace MultiWinWeb.Tests
                 Assert.True(Pump(() => (cls = shared.Js(tile, "document.body.className")) == titles[tile - 1], 15), "JSA, tile " + tile + ": " + cls);
                 Assert.Equal("", shared.Js(tile, "document.body.id"));
             }
+            // ASC= runs the plug-in after each load, with the web view and the arguments.
+            Assert.True(Pump(() => File.Exists(Asc) && File.ReadAllText(Asc) == "Microsoft.Web.WebView2.WinForms.WebView2\nloaded", 15), "ASC");
         }
 
         [Fact]
