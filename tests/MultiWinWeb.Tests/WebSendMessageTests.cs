@@ -55,16 +55,20 @@ namespace MultiWinWeb.Tests
         }
 
         [Fact]
-        public void NowTitle_RaisesTitleOfRetuenMessageMultiWinMode()
+        public void NowTitle_RaisesTitleOfRetuenMessageMultiWinMode_NowHtml_HtmlWithItsLineBreaks()
         {
             using (var r = new WebSendMessage.RetuenMessageMultiWinMode())
             {
-                string title = null;
+                string title = null, html = null;
                 r.Title += (s, e) => title = e.Data;
+                r.Html += (s, e) => html = e.Data;
                 r.Show();
                 new WebSendMessage.WebSendMessage().MultiWinMessageNowTitle(r.Handle, "Home");
                 Assert.True(Pump(() => title != null));
                 Assert.Equal("Home", title);
+                new WebSendMessage.WebSendMessage().MultiWinMessageNowHtml(r.Handle, "<html>\n<body>\n</html>");
+                Assert.True(Pump(() => html != null));
+                Assert.Equal("<html>\n<body>\n</html>", html);
             }
         }
     }
