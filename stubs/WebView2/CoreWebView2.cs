@@ -147,41 +147,10 @@ namespace Microsoft.Web.WebView2.Core {
 			}
 		}
 
+		/// <summary>JSON.stringify's text; undefined and functions, which it leaves undefined, give "null".</summary>
 		private static string ToJson(Engine engine, JsValue value) {
-			if (value.IsUndefined() || value.IsNull()) { return "null"; }
-			if (value.IsString()) { return Quote(value.AsString()); }
-			if (value.IsBoolean()) { return value.AsBoolean() ? "true" : "false"; }
-			// Numbers (NaN and Infinity become null), arrays and objects: JSON.stringify's text.
 			var json = new Jint.Native.Json.JsonSerializer(engine).Serialize(value);
 			return json.IsString() ? json.AsString() : "null";
-		}
-
-		/// <summary>A JSON string literal, escaped as JSON.stringify escapes it.</summary>
-		internal static string Quote(string s) {
-			var sb = new StringBuilder(s.Length + 2);
-			sb.Append('"');
-			for (int i = 0; i < s.Length; i++) {
-				char c = s[i];
-				switch (c) {
-				case '"': sb.Append("\\\""); break;
-				case '\\': sb.Append("\\\\"); break;
-				case '\b': sb.Append("\\b"); break;
-				case '\f': sb.Append("\\f"); break;
-				case '\n': sb.Append("\\n"); break;
-				case '\r': sb.Append("\\r"); break;
-				case '\t': sb.Append("\\t"); break;
-				default:
-					bool loneSurrogate = char.IsSurrogate(c) && !(char.IsHighSurrogate(c) && i + 1 < s.Length && char.IsLowSurrogate(s[i + 1]))
-						&& !(char.IsLowSurrogate(c) && i > 0 && char.IsHighSurrogate(s[i - 1]));
-					if (c < ' ' || loneSurrogate) {
-						sb.Append("\\u").Append(((int)c).ToString("x4"));
-					} else {
-						sb.Append(c);
-					}
-					break;
-				}
-			}
-			return sb.Append('"').ToString();
 		}
 
 		/// <summary>The page's title and visible text, for painting.</summary>
