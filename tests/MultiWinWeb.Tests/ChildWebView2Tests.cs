@@ -141,16 +141,25 @@ namespace MultiWinWeb.Tests
         {
             string b = Page("b.html", "Page B");
             string a = Page("a.html", "Page A");
+            // Every load of a.html gets a new title, so coming back to it shows.
+            File.WriteAllText(new Uri(a).LocalPath, "<html><head><script>document.title = 'Page A ' + Math.random();</script></head><body></body></html>");
             wsm.WebMessageURLFixed(h, Fixed.Re_Enter);
             wsm.WebMessageURL(h, b);
             Assert.Equal("Page B", AskUntil(WebMode.Get_Title, "Page B"));
             wsm.WebMessageURL(h, a);
-            Assert.Equal("Page A", AskUntil(WebMode.Get_Title, "Page A"));
+            string before = Ask(WebMode.Get_Title);
+            var sw = Stopwatch.StartNew();
+            while (!before.StartsWith("Page A ") && sw.Elapsed.TotalSeconds < 20) { Thread.Sleep(200); before = Ask(WebMode.Get_Title); }
+            Assert.StartsWith("Page A ", before);
 
-            // 戻る (back) goes to b.html; the tile then returns to a.html, its pinned address.
+            // 戻る (back) goes to b.html; the tile then loads a.html, its pinned address, again.
             ClickMenu(15);
-            Thread.Sleep(3000);
-            Assert.Equal(a, AskUntil(WebMode.Get_URLNow, a));
+            string after = before;
+            sw.Restart();
+            while ((after == before || !after.StartsWith("Page A ")) && sw.Elapsed.TotalSeconds < 20) { Thread.Sleep(200); after = Ask(WebMode.Get_Title); }
+            Assert.NotEqual(before, after);
+            Assert.StartsWith("Page A ", after);
+            Assert.Equal(a, Ask(WebMode.Get_URLNow));
         }
     }
 }
