@@ -8,6 +8,7 @@ using System.Threading.Tasks;
 using System.Threading;
 
 using System.IO;
+using System.Web.Script.Serialization;
 
 using Microsoft.Web.WebView2.WinForms;
 using Microsoft.Web.WebView2.Core;
@@ -358,8 +359,9 @@ namespace ChildWebView2 {
 
 		/// <summary>
 		/// Runs the joined arguments as one script, with no separator between them. The result is
-		/// JSON, so a string comes back quoted and the Trim strips the quotes: a title abc arrives
-		/// as "abc" and is returned as abc. Returns "timeout" when no attempt finishes within
+		/// JSON: a string is decoded to its own text (a title abc arrives as "abc" and is returned
+		/// as abc, an escaped line break as a line break); any other result (a number, an object,
+		/// null) is returned as it came. Returns "timeout" when no attempt finishes within
 		/// ScriptTimeout seconds (30) over ScriptRetry attempts (1).
 		/// </summary>
 		public string InvokeScript(string scriptName, params String[] arguments) {
@@ -378,7 +380,8 @@ namespace ChildWebView2 {
 					while (tLimit >= System.DateTime.Now) {
 						if (task.IsCompleted) {
 							ret = task.Result;
-							return ret.Trim(new char[] { '"' });
+							if (ret.StartsWith("\"")) { ret = new JavaScriptSerializer().Deserialize<string>(ret); }
+							return ret;
 						}
 						System.Windows.Forms.Application.DoEvents();
 						Thread.Sleep(10);
