@@ -109,7 +109,9 @@ namespace WebSendMessage {
         public void WebMessageUserAgent(IntPtr hWnd, string userAgent) { Send(hWnd, WebMode.UserAgent, userAgent); }
         public void WebMessageAutoSubset(IntPtr hWnd, string command) { Send(hWnd, WebMode.AutoSubset, command); }
         public void WebMessageSubset(IntPtr hWnd, string dll, string type, string field, string method, string command) {
-            Send(hWnd, WebMode.Subset, dll, type, field, method, command);
+            // An empty command is left out: the tile would take an ending empty line as one "" argument.
+            if (command == "") { Send(hWnd, WebMode.Subset, dll, type, field, method); }
+            else { Send(hWnd, WebMode.Subset, dll, type, field, method, command); }
         }
         public void WebMessageJavaScript(IntPtr hWnd, string script) { Send(hWnd, WebMode.JavaScript, script); }
         public void WebMessageJavaScriptAdd(IntPtr hWnd, JavaScripMode mode, string name, string script) { Send(hWnd, WebMode.JavaScriptAdd, mode, name, script); }
