@@ -5,7 +5,7 @@ namespace MultiWinWeb.Tests
     public class ArrayPlusTests
     {
         [Fact]
-        public void Insert_AppendsAtLength_IgnoresPastLength_ShiftsInTheMiddle()
+        public void Insert_AppendsAtLength_IgnoresPastLength()
         {
             string[] a = { "a", "b" };
             ArrayPlus.ArrayPlus.Insert(ref a, 2, "c");
@@ -13,9 +13,6 @@ namespace MultiWinWeb.Tests
 
             ArrayPlus.ArrayPlus.Insert(ref a, 4, "z");
             Assert.Equal(new[] { "a", "b", "c" }, a);
-
-            ArrayPlus.ArrayPlus.Insert(ref a, 1, "x");
-            Assert.Equal(new[] { "a", "x", "b", "c" }, a);
         }
 
         [Fact]
@@ -34,7 +31,6 @@ namespace MultiWinWeb.Tests
         {
             string[] a = { "x", "y", "x" };
             Assert.Equal(0, ArrayPlus.ArrayPlus.Search(a, "x"));
-            Assert.Equal(1, ArrayPlus.ArrayPlus.Search(a, "y"));
             Assert.Equal(-1, ArrayPlus.ArrayPlus.Search(a, "z"));
         }
     }

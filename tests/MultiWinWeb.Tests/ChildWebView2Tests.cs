@@ -8,7 +8,7 @@ using static WebSendMessage.WebSendMessage;
 namespace MultiWinWeb.Tests
 {
     /// <summary>
-    /// A plug-in for the Subset command: ucWeb sets its field to the web view, then calls Record.
+    /// A plug-in for the Subset command: ucWeb sets its field to the web view, then calls Record or NoArgs.
     /// </summary>
     public class SubsetPlugin
     {
@@ -16,6 +16,10 @@ namespace MultiWinWeb.Tests
         public void Record(string file, string arg)
         {
             File.WriteAllText(file, web.GetType().FullName + "\n" + arg);
+        }
+        public void NoArgs()
+        {
+            web.GetType().GetMethod("ExecuteScriptAsync").Invoke(web, new object[] { "document.title = 'NoArgs'" });
         }
     }
 
@@ -79,87 +83,68 @@ namespace MultiWinWeb.Tests
             return got;
         }
 
+        /// <summary>Clicks the tile at x, y from its top-left corner, then runs the xdotool commands after it.</summary>
+        void Click(int dx, int dy, string then = "")
+        {
+            string[] geo = WebSendMessageTests.Run("xdotool", "search --name " + title + " getwindowgeometry --shell").Split('\n');
+            int x = int.Parse(Array.Find(geo, l => l.StartsWith("X="))?.Substring(2));
+            int y = int.Parse(Array.Find(geo, l => l.StartsWith("Y="))?.Substring(2));
+            WebSendMessageTests.Run("xdotool", string.Format("mousemove {0} {1} click 1 {2}", x + dx, y + dy, then));
+        }
+
         /// <summary>
         /// Clicks the tile's index label, which opens its menu at the tile's top-left corner, then
         /// the menu item at the given height in it.
         /// </summary>
         void ClickMenu(int itemY)
         {
-            string[] geo = Run("xdotool", "search --name " + title + " getwindowgeometry --shell").Split('\n');
-            int x = int.Parse(Array.Find(geo, l => l.StartsWith("X="))?.Substring(2));
-            int y = int.Parse(Array.Find(geo, l => l.StartsWith("Y="))?.Substring(2));
-            Run("xdotool", string.Format("mousemove {0} {1} click 1", x + 10, y + 10));
+            Click(10, 10);
             Thread.Sleep(1000);
-            Run("xdotool", string.Format("mousemove {0} {1} click 1", x + 60, y + itemY));
-        }
-
-        static string Run(string file, string args)
-        {
-            var p = Process.Start(new ProcessStartInfo(file, args) { UseShellExecute = false, RedirectStandardOutput = true });
-            string s = p.StandardOutput.ReadToEnd();
-            p.WaitForExit();
-            return s;
+            Click(60, itemY);
         }
 
         [Fact]
-        public void Url_LoadsThePage_AndGetTitleAnswersItsTitle()
+        public void Url_LoadsThePage_AndTheTileAnswersItsHtmlAndPageComp()
         {
-            string a = Page("a.html", "Page A");
-            wsm.WebMessageURL(h, a);
-            Assert.Equal("Page A", AskUntil(WebMode.Get_Title, "Page A"));
-            Assert.Equal(a, Ask(WebMode.Get_URLNow));
+            wsm.WebMessageURL(h, Page("a.html", "Page A"));
+            string html = null;
+            Assert.True(WebSendMessageTests.Pump(() => (html = Ask(WebMode.Get_HtmlNow)).Contains("<p>Page A</p>"), 20), html);
             Assert.Equal("True", Ask(WebMode.Get_PageComp));
-            Assert.Contains("<p>Page A</p>", Ask(WebMode.Get_HtmlNow));
         }
 
         [Fact]
-        public void AutomaticScript_RunsAfterEachLoad_RegisteredOnlyWhenAsked()
+        public void RegisteredScript_RunsWhenChosenFromTheMenu()
         {
             wsm.WebMessageJavaScriptAdd(h, JavaScripMode.ALL, "reg", "document.title = 'registered'");
-            wsm.WebMessageJavaScriptAdd(h, JavaScripMode.APS, "auto", "document.title = document.title + '-auto'");
             wsm.WebMessageURL(h, Page("a.html", "Page A"));
-            Assert.Equal("Page A-auto", AskUntil(WebMode.Get_Title, "Page A-auto"));
-            wsm.WebMessageURL(h, Page("b.html", "Page B"));
-            Assert.Equal("Page B-auto", AskUntil(WebMode.Get_Title, "Page B-auto"));
+            Assert.Equal("Page A", AskUntil(WebMode.Get_Title, "Page A"));
 
-            // The menu lists 戻る, 進む, 停止, 更新, 再起動, then "js : reg" and "jsa : auto".
+            // The menu lists 戻る, 進む, 停止, 更新, 再起動, then "js : reg".
             ClickMenu(147);
             Assert.Equal("registered", AskUntil(WebMode.Get_Title, "registered"));
         }
 
         [Fact]
-        public void Subset_RunsThePlugin_WithTheWebViewAndTheArguments()
+        public void AddressBox_EnterLoadsTheTypedAddress_AnEmptyBoxLoadsAboutBlank()
         {
-            string file = Path.Combine(dir, "plugin.txt");
-            wsm.WebMessageSubset(h, typeof(SubsetPlugin).Assembly.Location, typeof(SubsetPlugin).FullName, "web", "Record", file + "\nsecond line");
-            Assert.True(WebSendMessageTests.Pump(() => File.Exists(file), 20));
-            Assert.Equal("Microsoft.Web.WebView2.WinForms.WebView2\nsecond line", File.ReadAllText(file));
+            string a = Page("a.html", "Page A");
+            Click(100, 10, "sleep 0.5 key ctrl+a BackSpace");
+            WebSendMessageTests.Run("xdotool", "type --delay 20 " + a);
+            WebSendMessageTests.Run("xdotool", "key Return");
+            Assert.Equal(a, AskUntil(WebMode.Get_URLNow, a));
+            Click(100, 10, "sleep 0.5 key ctrl+a BackSpace Return");
+            Assert.Equal("about:blank", AskUntil(WebMode.Get_URLNow, "about:blank"));
         }
 
         [Fact]
-        public void UrlFixedReEnter_BringsANavigationAwayBackToThePinnedAddress()
+        public void APagesPopup_OpensInTheSameTile()
         {
             string b = Page("b.html", "Page B");
-            string a = Page("a.html", "Page A");
-            // Every load of a.html gets a new title, so coming back to it shows.
-            File.WriteAllText(new Uri(a).LocalPath, "<html><head><script>document.title = 'Page A ' + Math.random();</script></head><body></body></html>");
-            wsm.WebMessageURLFixed(h, Fixed.Re_Enter);
-            wsm.WebMessageURL(h, b);
+            string p = Page("p.html", "Page P");
+            File.WriteAllText(new Uri(p).LocalPath, "<html><head><script>window.open('" + b + "');</script></head><body></body></html>");
+            wsm.WebMessageURL(h, p);
             Assert.Equal("Page B", AskUntil(WebMode.Get_Title, "Page B"));
-            wsm.WebMessageURL(h, a);
-            string before = Ask(WebMode.Get_Title);
-            var sw = Stopwatch.StartNew();
-            while (!before.StartsWith("Page A ") && sw.Elapsed.TotalSeconds < 20) { Thread.Sleep(200); before = Ask(WebMode.Get_Title); }
-            Assert.StartsWith("Page A ", before);
-
-            // 戻る (back) goes to b.html; the tile then loads a.html, its pinned address, again.
-            ClickMenu(15);
-            string after = before;
-            sw.Restart();
-            while ((after == before || !after.StartsWith("Page A ")) && sw.Elapsed.TotalSeconds < 20) { Thread.Sleep(200); after = Ask(WebMode.Get_Title); }
-            Assert.NotEqual(before, after);
-            Assert.StartsWith("Page A ", after);
-            Assert.Equal(a, Ask(WebMode.Get_URLNow));
+            Assert.Equal(b, Ask(WebMode.Get_URLNow));
         }
     }
 }

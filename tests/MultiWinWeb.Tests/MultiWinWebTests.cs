@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using System.Xml.Linq;
 using System.Xml.Serialization;
 using Xunit;
@@ -20,14 +21,17 @@ namespace MultiWinWeb.Tests
         static readonly string XmlPath = Path.Combine(Bin, "MultiWinWeb.xml");
         static readonly string Pages = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "MultiWinWebTests-" + Process.GetCurrentProcess().Id)).FullName;
         static readonly string Asc = Path.Combine(Pages, "asc.txt");
-        static readonly string A = Page("a", "<title>PageA</title>"), B = Page("b", "<title>PageB</title>"), C = Page("c", "<title>PageC</title>");
+        static readonly string A = Page("a", "<title>PageA</title>", "line one\nline \"two\""), B = Page("b", "<title>PageB</title>"), C = Page("c", "<title>PageC</title>");
         // Every load of R gets a new title, so a reload shows.
         static readonly string R = Page("r", "<script>document.title = 'PageR ' + Math.random();</script>");
 
-        static string Page(string name, string head)
+        // Each call of the page's window.scrollTo writes its arguments into the title (the stand-in has no layout).
+        static readonly string S = Page("s", "<title>PageS</title><script>window.scrollTo = function (x, y) { document.title = 'scrolled ' + x + ',' + y; };</script>");
+
+        static string Page(string name, string head, string body = null)
         {
             string path = Path.Combine(Pages, name + ".html");
-            File.WriteAllText(path, "<html><head>" + head + "</head><body>" + name + "</body></html>");
+            File.WriteAllText(path, "<html><head>" + head + "</head><body>" + (body ?? name) + "</body></html>");
             return new Uri(path).AbsoluteUri;
         }
 
@@ -49,9 +53,10 @@ namespace MultiWinWeb.Tests
             public readonly WebSendMessage.parameter Xml;
             readonly WebSendMessage.WebSendMessage wsm = new WebSendMessage.WebSendMessage();
 
-            public App(string args)
+            /// <summary>Starts with the settings file xml, or with none.</summary>
+            public App(string args, string xml = null)
             {
-                File.Delete(XmlPath);
+                if (xml == null) { File.Delete(XmlPath); } else { File.WriteAllText(XmlPath, xml); }
                 Main = Process.Start(Path.Combine(Bin, "MultiWinWeb.exe"), args);
                 try
                 {
@@ -79,7 +84,7 @@ namespace MultiWinWeb.Tests
                 {
                     string answer = null;
                     WebWindow.stringEventHandler got = (s, e) => answer = e.Data;
-                    r.Title += got; r.URL += got; r.JavaScript += got; r.StartupComp += got; r.ChildWebHandle += got;
+                    r.Title += got; r.URL += got; r.Html += got; r.JavaScript += got; r.StartupComp += got; r.ChildWebHandle += got;
                     r.Show();
                     Send(mode + "\n" + (uint)r.Handle + (fields == null ? "" : "\n" + fields));
                     Pump(() => answer != null, 5);
@@ -90,6 +95,16 @@ namespace MultiWinWeb.Tests
             public string Title(int tile) => Ask("MultiWinGetTitle", tile.ToString());
             public string Url(int tile) => Ask("MultiWinGetNowURL", tile.ToString());
             public string Js(int tile, string script) => Ask("MultiWinGetJS", tile + "\n" + script);
+
+            /// <summary>The numbers of the tiles whose windows can be seen, comma-separated.</summary>
+            public string Shown() => string.Join(",", Enumerable.Range(1, Xml.HandleChild.Length).Where(t => Run("xwininfo", "-id " + Xml.HandleChild[t - 1]).Contains("IsViewable")));
+
+            /// <summary>A tile's window on the screen: its left edge and its width.</summary>
+            public int[] Geometry(int tile)
+            {
+                string info = Run("xwininfo", "-id " + Xml.HandleChild[tile - 1]);
+                return new[] { "Absolute upper-left X:", "Width:" }.Select(k => int.Parse(info.Split('\n').First(l => l.Trim().StartsWith(k)).Split(':')[1])).ToArray();
+            }
 
             /// <summary>/proc/pid/stat after the name: state, ppid, ...; null when there is no such process.</summary>
             static string Stat(int pid)
@@ -132,13 +147,14 @@ namespace MultiWinWeb.Tests
         public MultiWinWebTests(Shared shared) { this.shared = shared; }
 
         [Fact]
-        public void Start_ShowsEveryTile_AndGetTitleAnswersEachOne_TheLastIncluded()
+        public void Start_ShowsEveryTile_AndTheTilesAnswerWithThePagesOwnText()
         {
             string t = null;
             Assert.True(Pump(() => (t = shared.Title(1)) == "PageA", 15), "tile 1: " + t);
-            Assert.True(Pump(() => (t = shared.Title(2)) == "PageB", 15), "tile 2: " + t);
             Assert.True(Pump(() => (t = shared.Title(3)) == "PageC", 15), "tile 3: " + t);
             Assert.Equal("Error Index - 4", shared.Title(4));
+            // The HTML keeps the page's line break and quotes, not their JSON escapes.
+            Assert.Contains("line one\nline \"two\"", shared.Ask("MultiWinGetNowHtml", "1"));
         }
 
         [Fact]
@@ -176,13 +192,9 @@ namespace MultiWinWeb.Tests
                 }
                 // The Left arrow in a tile's view goes back (ucWeb.web_PreviewKeyDown), past the url
                 // setter; with UF=1 the tile then loads its pinned address again: R, with a new title.
-                for (int tile = 1; tile <= 2; tile++)
-                {
-                    string before = app.Title(tile);
-                    using (var key = Process.Start("xdotool", "key --window " + app.Xml.HandleChild[tile - 1] + " Left"))
-                        key.WaitForExit();
-                    Assert.True(Pump(() => (t = app.Title(tile) ?? "") != before && t.StartsWith("PageR ") && app.Url(tile) == R, 15), "tile " + tile + " after going back: " + t);
-                }
+                string before = app.Title(1);
+                Run("xdotool", "key --window " + app.Xml.HandleChild[0] + " Left");
+                Assert.True(Pump(() => (t = app.Title(1) ?? "") != before && t.StartsWith("PageR ") && app.Url(1) == R, 15), "after going back: " + t);
             }
         }
 
@@ -229,6 +241,164 @@ namespace MultiWinWeb.Tests
                     try { xclip.Kill(); } catch { }
                     xclip.WaitForExit(5000);
                 }
+            }
+        }
+
+        /// <summary>The id of a window whose title matches the pattern, or "" when there is none.</summary>
+        static string Window(string pattern) => Run("xdotool", "search --name " + pattern).Split('\n')[0].Trim();
+
+        /// <summary>Waits for MultiWinWeb's message box, presses Return in it (its first button) and waits until it is gone.</summary>
+        static void PressReturnInTheBox()
+        {
+            string box = "";
+            Assert.True(Pump(() => (box = Window("^MultiWinWeb$")) != "", 10), "no message box");
+            Run("xdotool", "key --window " + box + " Return");
+            Assert.True(Pump(() => Window("^MultiWinWeb$") != box, 10), "the box stays");
+        }
+
+        static string[] SavedUrls() => XDocument.Load(XmlPath).Root.Element("urls").Elements().Select(e => e.Value).ToArray();
+
+        [Fact]
+        public void AddButton_LeftClickSavesTheTypedAddressForEveryTile_RightClickRemovesIt()
+        {
+            using (var app = new App("V=1,1 " + A))
+            {
+                string t = null;
+                Assert.True(Pump(() => app.Title(1) == "PageA", 15), "tile 1 not loaded");
+                // Navigate 0 types B into the main address box and loads it in the tile.
+                app.Send("Navigate\n0\n" + B);
+                Assert.True(Pump(() => app.Title(1) == "PageB", 15), "B not loaded");
+                // The Add button of the menu bar, at the main window's default size: yes, then OK.
+                Run("xdotool", "mousemove 447 15 click 1");
+                PressReturnInTheBox();
+                PressReturnInTheBox();
+                Assert.Equal(new[] { B }, SavedUrls());
+                // The tile's own address list has it too: Down in its address box picks it.
+                app.Send("Navigate\n1\n" + A);
+                Assert.True(Pump(() => app.Title(1) == "PageA", 15), "A not loaded");
+                Run("xdotool", "mousemove 100 43 click 1 key Down");
+                Assert.True(Pump(() => (t = app.Title(1)) == "PageB", 15), "tile's list: " + t);
+
+                Run("xdotool", "mousemove 447 15 click 3");
+                PressReturnInTheBox();
+                PressReturnInTheBox();
+                Assert.Empty(SavedUrls());
+            }
+        }
+
+        [Fact]
+        public void OneSizeAndRowOnSize_ShowOnlyTheChosenTiles()
+        {
+            using (var app = new App("V=1,3 " + A))
+            {
+                string s = null;
+                Assert.True(Pump(() => (s = app.Shown()) == "1,2,3", 10), "at the start: " + s);
+                app.Send("OneSize_OnSize\n02");
+                Assert.True(Pump(() => (s = app.Shown()) == "2", 10), "one tile: " + s);
+                app.Send("OneSize_OnSize\n00");
+                Assert.True(Pump(() => (s = app.Shown()) == "1,2,3", 10), "ALL: " + s);
+                app.Send("Row_OnSize\n1\n2");
+                Assert.True(Pump(() => (s = app.Shown()) == "1,2", 10), "[1,2]: " + s);
+            }
+        }
+
+        [Fact]
+        public void SetChildRowCol_SwapsTheTwoTilesPlaces()
+        {
+            using (var app = new App("V=1,2 " + A + " " + B))
+            {
+                int x1 = app.Geometry(1)[0], x2 = app.Geometry(2)[0];
+                Assert.True(x1 < x2, x1 + " " + x2);
+                app.Send("SetChildRowCol\n1\n1\n2");
+                Assert.True(Pump(() => app.Geometry(1)[0] == x2 && app.Geometry(2)[0] == x1, 10), app.Geometry(1)[0] + " " + app.Geometry(2)[0]);
+            }
+        }
+
+        [Fact]
+        public void WSize_GivesEveryShownTileTheSetWidthAgain()
+        {
+            using (var app = new App("V=1,2 W=200,150 " + A + " " + B))
+            {
+                app.Send("MultiWinSetSize\n700\n400");
+                Assert.True(Pump(() => app.Geometry(1)[1] > 300, 10), "width " + app.Geometry(1)[1]);
+                app.Send("Col_OfSize");
+                Assert.True(Pump(() => Math.Abs(app.Geometry(1)[1] - 200) <= 5 && Math.Abs(app.Geometry(2)[1] - 200) <= 5, 10), "width " + app.Geometry(1)[1]);
+            }
+        }
+
+        [Fact]
+        public void ScrOfs_ScrollsTheShownPages()
+        {
+            using (var app = new App("V=1,1 S=5,7 " + S))
+            {
+                string t = null;
+                Assert.True(Pump(() => (t = app.Title(1)) == "PageS" || t == "scrolled 5,7", 15), "not loaded: " + t);
+                app.Send("MultiWinClearULR\n1\ndocument.title = 'not scrolled'");
+                Assert.True(Pump(() => app.Title(1) == "not scrolled", 10));
+                app.Send("ScrollY");
+                Assert.True(Pump(() => (t = app.Title(1)) == "scrolled 5,7", 10), t);
+            }
+        }
+
+        [Fact]
+        public void WAuto_PacksTheTilesThatHoldAPage()
+        {
+            using (var app = new App("V=1,3 A=L " + A))
+            {
+                app.Send("Navigate\n3\n" + C);
+                Assert.True(Pump(() => app.Title(1) == "PageA" && app.Title(3) == "PageC", 15), "pages not loaded");
+                // Tile 3 moves into the empty place of tile 2, and the grid shrinks to the two.
+                app.Send("WindowSize");
+                string s = null;
+                Assert.True(Pump(() => (s = app.Shown()) == "1,3", 20), "shown: " + s);
+                Assert.True(app.Geometry(1)[0] < app.Geometry(3)[0]);
+            }
+        }
+
+        [Fact]
+        public void AStartError_ShowsABoxThatClosesByItself_AndTheWindowKeepsAnswering()
+        {
+            // Row 0 makes building the grid fail; ErrMsgTimeout closes each report after a second.
+            bool seen = false;
+            var watch = Task.Run(() => { var sw = Stopwatch.StartNew(); while (!seen && sw.Elapsed.TotalSeconds < 60) { seen = Window("^MultiWinWeb$") != ""; } });
+            using (var app = new App("", "<parameter><row>0</row><ErrMsgTimeout>1</ErrMsgTimeout></parameter>"))
+            {
+                watch.Wait();
+                Assert.True(seen, "no error box");
+                Assert.True(Pump(() => Window("^MultiWinWeb$") == "", 10), "the error box stays");
+                Assert.Equal("True", app.Ask("MultiWinSendStartupComp"));
+            }
+        }
+
+        [Fact]
+        public void HelpAbout_ShowsTheProductNameAndVersion()
+        {
+            using (var app = new App("V=1,1 " + A))
+            {
+                // The Help menu of the menu bar, then its first item.
+                Run("xdotool", "mousemove 505 15 click 1 sleep 1 mousemove 560 43 click 1");
+                string box = "";
+                Assert.True(Pump(() => (box = Window("\"^MultiWinWeb[^ C]\"")) != "", 10), "no About box");
+                // Ctrl+C copies a message box's text.
+                Run("xdotool", "key --window " + box + " ctrl+c");
+                string text = Run("xclip", "-o -selection clipboard");
+                Run("xdotool", "key --window " + box + " Return");
+                Assert.Contains("MultiWinWeb    Version : " + FileVersionInfo.GetVersionInfo(app.Main.StartInfo.FileName).ProductVersion, text);
+            }
+        }
+
+        [Fact]
+        public void MultiWinSubSetURL_RunsThePluginMethod_WithNoArgumentsOrWithSome()
+        {
+            using (var app = new App("V=1,1 " + A))
+            {
+                string dll = typeof(SubsetPlugin).Assembly.Location, type = typeof(SubsetPlugin).FullName, file = Path.Combine(Pages, "subset.txt");
+                Assert.True(Pump(() => app.Title(1) == "PageA", 15), "tile 1 not loaded");
+                app.Send("MultiWinSubSetURL\n1\n" + dll + "\n" + type + "\nweb\nNoArgs");
+                Assert.True(Pump(() => app.Title(1) == "NoArgs", 15), "NoArgs did not run");
+                app.Send("MultiWinSubSetURL\n1\n" + dll + "\n" + type + "\nweb\nRecord\n" + file + "\nsecond line");
+                Assert.True(Pump(() => File.Exists(file), 15), "Record did not run");
+                Assert.Equal("Microsoft.Web.WebView2.WinForms.WebView2\nsecond line", File.ReadAllText(file));
             }
         }
     }

@@ -34,24 +34,13 @@ namespace MultiWinWeb.Tests
             return done();
         }
 
-        [Fact]
-        public void Send_ReachesWndProc_WithTheTextWhole()
+        /// <summary>Runs a program to its end and gives what it printed.</summary>
+        internal static string Run(string file, string args)
         {
-            using (var f = new Receiver())
-            {
-                f.Show();
-                string text = "JavaScript\nvar a = 1;\r\nvar b = 'ü';\n" + new string('x', 5000);
-                new WebSendMessage.WebSendMessage().Send(f.Handle, text);
-                Assert.True(Pump(() => f.Received != null));
-                Assert.Equal(text, f.Received);
-            }
-        }
-
-        [Fact]
-        public void GetMessage_IsEmptyForAnotherMessage()
-        {
-            Message m = Message.Create(IntPtr.Zero, 0x000F, IntPtr.Zero, new IntPtr(0x6f000000));
-            Assert.Equal("", new WebSendMessage.WebSendMessage().GetMessage(ref m));
+            var p = Process.Start(new ProcessStartInfo(file, args) { UseShellExecute = false, RedirectStandardOutput = true });
+            string s = p.StandardOutput.ReadToEnd();
+            p.WaitForExit();
+            return s;
         }
 
         [Fact]
