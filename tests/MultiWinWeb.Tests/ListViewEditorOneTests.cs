@@ -59,12 +59,15 @@ namespace MultiWinWeb.Tests
             using (var form = new Form())
             {
                 var list = NewList(form, 2);
+                list.Data.Items[1][0].Mode = LVE.LVESubItemMode.CheckBox;
                 form.Show();
                 list.DataToListView();
                 Application.DoEvents();
 
                 // Open the text editor of row 0, change it: the list text changes only when it closes.
+                // It, not row 1's always-visible check box, holds the focus.
                 Assert.True(list.ControlVisible(0, 1));
+                Assert.True(list.Data.Items[0][1].TextBox.Focused);
                 list.Data.Items[0][1].TextBox.Text = "edited";
                 Assert.Equal("t0", list.Items[0].SubItems[1].Text);
 

@@ -2634,14 +2634,13 @@ namespace ListViewEditorOne
         }
 
         /// <summary>
-        /// Focuses the editor in every visible panel. With several always-visible panels, the last
-        /// one in Controls order ends up with focus.
+        /// Focuses the editor of the panel being edited; always-visible panels are left alone.
         /// </summary>
         private void ControlsFoucus()
         {
             foreach (LVEControlPanel cntrl in this.Controls)
             {
-                if (cntrl.Visible)
+                if (cntrl.Visible && cntrl.ControlVisible)
                 {
                     int row = cntrl.RowNumber;
                     int col = cntrl.ColumnNumber;
