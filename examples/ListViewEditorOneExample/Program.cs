@@ -41,6 +41,10 @@ namespace ListViewEditorOneExample
             }
 
             list.DataToListView();
+            // Adding and removing a control makes Mono restack the list's children, so the shown editor lies above the item area.
+            EventHandler restack = (s, e) => { var c = new Control { Visible = false }; list.Controls.Add(c); list.Controls.Remove(c); };
+            list.MouseDown += (s, e) => restack(s, e);
+            form.Shown += restack;
             Application.Run(form);
         }
     }
