@@ -44,16 +44,11 @@ namespace Microsoft.Web.WebView2.Core {
 	}
 
 	public class CoreWebView2NavigationStartingEventArgs : EventArgs {
-		internal CoreWebView2NavigationStartingEventArgs(string uri) { Uri = uri; }
-
-		public string Uri { get; }
+		internal CoreWebView2NavigationStartingEventArgs() { }
 	}
 
 	public class CoreWebView2NavigationCompletedEventArgs : EventArgs {
-		internal CoreWebView2NavigationCompletedEventArgs(bool isSuccess) { IsSuccess = isSuccess; }
-
-		/// <summary>False when the page could not be loaded, answered with an HTTP error, or was stopped.</summary>
-		public bool IsSuccess { get; }
+		internal CoreWebView2NavigationCompletedEventArgs() { }
 	}
 
 	public class CoreWebView2NewWindowRequestedEventArgs : EventArgs {
@@ -74,19 +69,18 @@ namespace Microsoft.Web.WebView2.Core {
 
 		public IDocument Document { get; }
 		public Uri Address { get; }
-		public bool IsSuccess { get; }
 
-		private Page(IBrowsingContext context, PageScripting scripting, IDocument document, Uri address, bool isSuccess) {
+		private Page(IBrowsingContext context, PageScripting scripting, IDocument document, Uri address) {
 			_context = context;
 			_scripting = scripting;
 			Document = document;
 			Address = address;
-			IsSuccess = isSuccess;
 		}
 
 		/// <summary>
 		/// Loads uri: about:blank as an empty page, file: from disk, http/https through
 		/// AngleSharp's loader with userAgent; the page's scripts run while it is parsed.
+		/// An address that cannot be loaded gives an empty page too.
 		/// windowOpen receives the absolute address of every window.open(url) of the page.
 		/// </summary>
 		public static async Task<Page> LoadAsync(Uri uri, string userAgent, Action<string> windowOpen, CancellationToken cancel) {
@@ -100,34 +94,28 @@ namespace Microsoft.Web.WebView2.Core {
 			try {
 				if (uri.AbsoluteUri == "about:blank") {
 					var blank = await context.OpenAsync(r => r.Content("").Address("about:blank"), cancel).ConfigureAwait(false);
-					return new Page(context, scripting, blank, uri, true);
+					return new Page(context, scripting, blank, uri);
 				}
 
 				IResponse response = null;
-				string error = "";
 				try {
 					var download = context.GetService<IDocumentLoader>().FetchAsync(DocumentRequest.Get(new Url(uri.AbsoluteUri)));
 					using (cancel.Register(download.Cancel)) {
 						response = await download.Task.ConfigureAwait(false);
 					}
-				} catch (Exception ex) when (!cancel.IsCancellationRequested) {
-					error = ex.Message;
-				}
+				} catch when (!cancel.IsCancellationRequested) { }
 				cancel.ThrowIfCancellationRequested();
 
 				if (response == null || (uri.IsFile && response.StatusCode == HttpStatusCode.NotFound)) {
 					response?.Dispose();
-					var text = "<!DOCTYPE html><html><head><title>" + WebUtility.HtmlEncode(uri.IsFile ? uri.LocalPath : uri.Host)
-						+ "</title></head><body><h1>This page can't be reached</h1><p>" + WebUtility.HtmlEncode(uri.AbsoluteUri)
-						+ "</p><p>" + WebUtility.HtmlEncode(error) + "</p></body></html>";
-					var failed = await context.OpenAsync(r => r.Content(text).Address(uri.AbsoluteUri), cancel).ConfigureAwait(false);
-					return new Page(context, scripting, failed, uri, false);
+					var failed = await context.OpenAsync(r => r.Content("").Address(uri.AbsoluteUri), cancel).ConfigureAwait(false);
+					return new Page(context, scripting, failed, uri);
 				}
 
 				var document = await context.OpenAsync(response, cancel).ConfigureAwait(false);
 				Uri loaded;
 				if (!Uri.TryCreate(document.Url, UriKind.Absolute, out loaded)) { loaded = uri; }
-				return new Page(context, scripting, document, loaded, (int)document.StatusCode < 400);
+				return new Page(context, scripting, document, loaded);
 			} catch {
 				context.Dispose();
 				throw;

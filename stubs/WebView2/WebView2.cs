@@ -55,7 +55,6 @@ namespace Microsoft.Web.WebView2.WinForms {
 		public double ZoomFactor {
 			get { return _zoomFactor; }
 			set {
-				if (value <= 0) { throw new ArgumentOutOfRangeException(nameof(value)); }
 				_zoomFactor = value;
 				Invalidate();
 			}
@@ -68,8 +67,6 @@ namespace Microsoft.Web.WebView2.WinForms {
 		public Uri Source {
 			get { return _page != null ? _page.Address : _requested; }
 			set {
-				if (value == null) { throw new ArgumentNullException(nameof(value)); }
-				if (!value.IsAbsoluteUri) { throw new ArgumentException("Source must be an absolute URI.", nameof(value)); }
 				if (_initializing || DesignMode) {
 					_requested = value;
 					return;
@@ -81,15 +78,12 @@ namespace Microsoft.Web.WebView2.WinForms {
 		}
 
 		public Task EnsureCoreWebView2Async(CoreWebView2Environment environment = null) {
-			if (IsDisposed) { throw new ObjectDisposedException(GetType().Name); }
 			Initialize();
 			return Task.FromResult(0);
 		}
 
 		/// <summary>Runs javaScript in the page shown; the result is JSON ("\"text\"", "null", "12").</summary>
 		public Task<string> ExecuteScriptAsync(string javaScript) {
-			if (IsDisposed) { throw new ObjectDisposedException(GetType().Name); }
-			if (_core == null) { throw new InvalidOperationException("CoreWebView2 is not initialized."); }
 			var result = new TaskCompletionSource<string>();
 			Post(() => {
 				var page = _page;
@@ -117,12 +111,12 @@ namespace Microsoft.Web.WebView2.WinForms {
 			Navigate(_history[_historyIndex], false);
 		}
 
-		/// <summary>Stops the navigation in progress; it completes with IsSuccess false.</summary>
+		/// <summary>Stops the navigation in progress; NavigationCompleted follows.</summary>
 		public void Stop() {
 			if (_navigationId == 0) { return; }
 			_navigationId = 0;
 			_loading?.Cancel();
-			Post(() => NavigationCompleted?.Invoke(this, new CoreWebView2NavigationCompletedEventArgs(false)));
+			Post(() => NavigationCompleted?.Invoke(this, new CoreWebView2NavigationCompletedEventArgs()));
 		}
 
 		void ISupportInitialize.BeginInit() { _initializing = true; }
@@ -152,9 +146,8 @@ namespace Microsoft.Web.WebView2.WinForms {
 			string userAgent = _core.Settings.UserAgent;
 			Post(() => {
 				if (_navigationId != id) { return; }
-				NavigationStarting?.Invoke(this, new CoreWebView2NavigationStartingEventArgs(address.AbsoluteUri));
+				NavigationStarting?.Invoke(this, new CoreWebView2NavigationStartingEventArgs());
 				if (_navigationId != id) { return; }
-				Invalidate();
 				Task.Run(() => Page.LoadAsync(address, userAgent, WindowOpen, cancel.Token)).ContinueWith(t => {
 					if (IsDisposed) {
 						if (t.Status == TaskStatus.RanToCompletion) { t.Result.Dispose(); }
@@ -172,7 +165,7 @@ namespace Microsoft.Web.WebView2.WinForms {
 				if (loaded) { load.Result.Dispose(); }
 				if (_navigationId == id) {
 					_navigationId = 0;
-					NavigationCompleted?.Invoke(this, new CoreWebView2NavigationCompletedEventArgs(false));
+					NavigationCompleted?.Invoke(this, new CoreWebView2NavigationCompletedEventArgs());
 				}
 				return;
 			}
@@ -191,7 +184,7 @@ namespace Microsoft.Web.WebView2.WinForms {
 				_history[_historyIndex] = _page.Address;
 			}
 			Invalidate();
-			NavigationCompleted?.Invoke(this, new CoreWebView2NavigationCompletedEventArgs(_page.IsSuccess));
+			NavigationCompleted?.Invoke(this, new CoreWebView2NavigationCompletedEventArgs());
 		}
 
 		/// <summary>Called by the page's window.open(url), on whichever thread runs the script.</summary>
@@ -229,13 +222,8 @@ namespace Microsoft.Web.WebView2.WinForms {
 			float size = (float)(Font.SizeInPoints * _zoomFactor);
 			using (var titleFont = new Font(Font.FontFamily, size * 1.3f, FontStyle.Bold))
 			using (var textFont = new Font(Font.FontFamily, size))
-			using (var text = new SolidBrush(Color.Black))
-			using (var gray = new SolidBrush(Color.Gray)) {
+			using (var text = new SolidBrush(Color.Black)) {
 				var area = new RectangleF(4, 4, Math.Max(1, ClientSize.Width - 8), Math.Max(1, ClientSize.Height - 8));
-				if (_navigationId != 0) {
-					g.DrawString("Loading…", textFont, gray, area);
-					area.Y += textFont.GetHeight(g) + 2;
-				}
 				if (page == null) { return; }
 				string title = page.Title;
 				if (title != "") {
