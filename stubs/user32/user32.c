@@ -27,7 +27,9 @@
 #define WM_COPYDATA        0x004A
 #define WM_CLIPBOARDUPDATE 0x031D
 #define GWL_STYLE          (-16)
-#define WS_POPUP_VISIBLE   0x90000000u
+#define WS_POPUP           0x80000000u
+#define WS_CHILD           0x40000000u
+#define WS_VISIBLE         0x10000000u
 
 #define SHM_ADDR ((char *)0x6f000000)
 #define SHM_SIZE (64u << 20)
@@ -45,8 +47,6 @@ static Atom post_atom, net_wm_name;
 static volatile int x_error;
 static XErrorHandler prev_handler;
 
-static struct { uintptr_t hwnd; int index; uint32_t value; } longs[256];
-static int nlongs;
 static Window no_class[4096];             /* windows seen without WM_CLASS, by id mod 4096 */
 static uintptr_t listeners[64];
 static int nlisteners;
@@ -230,27 +230,20 @@ static int matches(Window w, const char *cls, const char *title)
 }
 
 /*
- * The children of parent, top of the stacking order first as Windows goes, those up to and
- * including after skipped; depth 1 also looks one level down (a window manager's frames).
- * Returns the match's client window.
+ * The children of parent, top of the stacking order first as Windows goes; depth 1 also looks
+ * one level down (a window manager's frames). Returns the match's client window.
  */
-static Window search(Window parent, Window after, const char *cls, const char *title, int depth)
+static Window search(Window parent, const char *cls, const char *title, int depth)
 {
     Window root, up, *kids = NULL, found = 0;
-    Window after_whole = after ? whole_of(after) : 0;
     unsigned int n;
-    int skipping = after != 0;
     if (!XQueryTree(dpy, parent, &root, &up, &kids, &n))
         return 0;
     for (int i = (int)n - 1; i >= 0 && !found; i--) {
-        if (skipping) {
-            skipping = kids[i] != after && kids[i] != after_whole;
-            continue;
-        }
         if (matches(kids[i], cls, title))
             found = client_of(kids[i]);
         else if (depth > 0)
-            found = search(kids[i], 0, cls, title, depth - 1);
+            found = search(kids[i], cls, title, depth - 1);
     }
     if (kids)
         XFree(kids);
@@ -262,7 +255,7 @@ uintptr_t FindWindow(const char *lpClassName, const char *lpWindowName)
     Window found = 0;
     pthread_mutex_lock(&lock);
     if (display())
-        found = search(DefaultRootWindow(dpy), 0, lpClassName, lpWindowName, 1);
+        found = search(DefaultRootWindow(dpy), lpClassName, lpWindowName, 1);
     pthread_mutex_unlock(&lock);
     return found;
 }
@@ -271,35 +264,33 @@ uintptr_t FindWindowEx(uintptr_t hWndParent, uintptr_t hWndChildAfter, const cha
                        const char *lpszWindow)
 {
     Window found = 0;
+    (void)hWndChildAfter;
     pthread_mutex_lock(&lock);
-    if (display()) {
-        Window parent = hWndParent ? hWndParent : DefaultRootWindow(dpy);
-        found = search(parent, hWndChildAfter, lpszClass, lpszWindow, hWndParent ? 0 : 1);
-    }
+    if (display())
+        found = search(hWndParent, lpszClass, lpszWindow, 0);
     pthread_mutex_unlock(&lock);
     return found;
 }
 
-/* Posted, not sent: no answer comes back. A WM_COPYDATA gives TRUE once posted. */
+/* WM_COPYDATA only, posted, not sent: no answer comes back. Gives TRUE once posted. */
 intptr_t SendMessage(uintptr_t hWnd, uint32_t Msg, uintptr_t wParam, intptr_t lParam)
 {
     intptr_t result = 0;
-    if (Msg == WM_COPYDATA && lParam) {
-        const COPYDATASTRUCT *src = (const COPYDATASTRUCT *)lParam;
-        COPYDATASTRUCT *copy = shm_alloc(sizeof *copy + src->cbData);
-        if (!copy)
-            return 0;
-        *copy = *src;
-        copy->lpData = copy + 1;
-        if (src->cbData)
-            memcpy(copy->lpData, src->lpData, src->cbData);
-        lParam = (intptr_t)copy;
-    }
+    const COPYDATASTRUCT *src = (const COPYDATASTRUCT *)lParam;
+    if (Msg != WM_COPYDATA || !src)
+        return 0;
+    COPYDATASTRUCT *copy = shm_alloc(sizeof *copy + src->cbData);
+    if (!copy)
+        return 0;
+    *copy = *src;
+    copy->lpData = copy + 1;
+    if (src->cbData)
+        memcpy(copy->lpData, src->lpData, src->cbData);
     pthread_mutex_lock(&lock);
     if (display() && hWnd) {
-        post(dpy, post_atom, hWnd, (long)Msg, (long)wParam, (long)lParam);
+        post(dpy, post_atom, hWnd, WM_COPYDATA, (long)wParam, (long)copy);
         XSync(dpy, False);
-        result = !x_error && Msg == WM_COPYDATA;
+        result = !x_error;
     }
     pthread_mutex_unlock(&lock);
     return result;
@@ -313,7 +304,7 @@ uintptr_t SetParent(uintptr_t hWndChild, uintptr_t hWndNewParent)
     if (display() && hWndChild) {
         Window whole = whole_of(hWndChild);
         if (whole && (old = parent_of(whole))) {
-            XReparentWindow(dpy, whole, hWndNewParent ? hWndNewParent : DefaultRootWindow(dpy), 0, 0);
+            XReparentWindow(dpy, whole, hWndNewParent, 0, 0);
             XSync(dpy, False);
         }
         if (x_error)
@@ -365,49 +356,28 @@ int GetScrollPos(uintptr_t hWnd, int nBar)
     return 0;
 }
 
-/* ---- window longs: the style kept per window, here only ---- */
+/* ---- window longs: the style, read from the handle's whole window; setting changes nothing ---- */
 
+/* GWL_STYLE: WS_VISIBLE when mapped, WS_POPUP when the X parent is the root, else WS_CHILD. */
 static uint32_t get_long(uintptr_t hwnd, int index)
 {
-    for (int i = 0; i < nlongs; i++)
-        if (longs[i].hwnd == hwnd && longs[i].index == index)
-            return longs[i].value;
-    return index == GWL_STYLE ? WS_POPUP_VISIBLE : 0;
-}
-
-static uint32_t set_long(uintptr_t hwnd, int index, uint32_t value)
-{
-    int i;
+    XWindowAttributes a;
+    uint32_t style = 0;
     pthread_mutex_lock(&lock);
-    uint32_t prev = get_long(hwnd, index);
-    for (i = 0; i < nlongs; i++)
-        if (longs[i].hwnd == hwnd && longs[i].index == index)
-            break;
-    if (i == nlongs) {
-        if (nlongs < (int)(sizeof longs / sizeof longs[0]))
-            nlongs++;
-        else
-            i = hwnd % nlongs;            /* full: reuse a slot */
+    if (index == GWL_STYLE && hwnd && display()) {
+        Window whole = whole_of(hwnd);
+        if (whole && XGetWindowAttributes(dpy, whole, &a) && !x_error)
+            style = (a.map_state != IsUnmapped ? WS_VISIBLE : 0)
+                    | (parent_of(whole) == DefaultRootWindow(dpy) ? WS_POPUP : WS_CHILD);
     }
-    longs[i].hwnd = hwnd;
-    longs[i].index = index;
-    longs[i].value = value;
     pthread_mutex_unlock(&lock);
-    return prev;
+    return style;
 }
 
-static uint32_t get_long_locked(uintptr_t hwnd, int index)
-{
-    pthread_mutex_lock(&lock);
-    uint32_t v = get_long(hwnd, index);
-    pthread_mutex_unlock(&lock);
-    return v;
-}
-
-int32_t GetWindowLong(uintptr_t hWnd, int nIndex) { return (int32_t)get_long_locked(hWnd, nIndex); }
-intptr_t GetWindowLongPtr(uintptr_t hWnd, int nIndex) { return get_long_locked(hWnd, nIndex); }
-int32_t SetWindowLong(uintptr_t hWnd, int nIndex, uint32_t v) { return (int32_t)set_long(hWnd, nIndex, v); }
-intptr_t SetWindowLongPtr(uintptr_t hWnd, int nIndex, uint32_t v) { return set_long(hWnd, nIndex, v); }
+int32_t GetWindowLong(uintptr_t hWnd, int nIndex) { return (int32_t)get_long(hWnd, nIndex); }
+intptr_t GetWindowLongPtr(uintptr_t hWnd, int nIndex) { return get_long(hWnd, nIndex); }
+int32_t SetWindowLong(uintptr_t hWnd, int nIndex, uint32_t v) { (void)v; return (int32_t)get_long(hWnd, nIndex); }
+intptr_t SetWindowLongPtr(uintptr_t hWnd, int nIndex, uint32_t v) { (void)v; return get_long(hWnd, nIndex); }
 
 /* ---- clipboard: an Xfixes watch on the CLIPBOARD owner, in a thread ---- */
 
