@@ -17,7 +17,6 @@ make -C stubs/user32 OUT="$PWD/bin"
 dotnet build MultiWinWeb.slnx
 
 packages=$(dotnet nuget locals global-packages -l | sed 's/^global-packages: //')
-export MONO_IOMAP=all
 set +e
 xvfb-run -a -s "-screen 0 1280x1024x24" \
     env LD_PRELOAD="$PWD/bin/libuser32.so" mono "$packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe" bin/MultiWinWeb.Tests.dll -noshadow -parallel none \
