@@ -42,7 +42,7 @@ namespace MultiWinWeb
             try
             {
                 // 番号ボタンはほぼ正方形に並べ、その下にキャンセル
-                int n = Math.Max(MaxIndex, 0);
+                int n = MaxIndex;
                 int cols = Math.Max((int)Math.Ceiling(Math.Sqrt(n)), 2);
                 int rows = (n + cols - 1) / cols;
                 for (int i = 0; i < n; i++)
