@@ -30,9 +30,9 @@ namespace ChildWebView2 {
 		/// <summary>
 		/// メソッドを呼び出す
 		/// </summary>
-		public object Method(string dll, string type, string method, object[] args) {
+		public void Method(string dll, string type, string method, object[] args) {
 			object obj = GetObject(dll, type);
-			return obj.GetType().GetMethod(method, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static).Invoke(obj, args);
+			obj.GetType().GetMethod(method, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static).Invoke(obj, args);
 		}
 	}
 }
