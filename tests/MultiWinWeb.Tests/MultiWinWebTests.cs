@@ -252,8 +252,8 @@ namespace MultiWinWeb.Tests
         {
             string box = "";
             Assert.True(Pump(() => (box = Window("^MultiWinWeb$")) != "", 10), "no message box");
-            Run("xdotool", "key --window " + box + " Return");
-            Assert.True(Pump(() => Window("^MultiWinWeb$") != box, 10), "the box stays");
+            // Pressed again until the box, once it takes keys, is gone.
+            Assert.True(Pump(() => { Run("xdotool", "key --window " + box + " Return"); return Window("^MultiWinWeb$") != box; }, 10), "the box stays");
         }
 
         static string[] SavedUrls() => XDocument.Load(XmlPath).Root.Element("urls").Elements().Select(e => e.Value).ToArray();
@@ -265,17 +265,14 @@ namespace MultiWinWeb.Tests
             {
                 string t = null;
                 Assert.True(Pump(() => app.Title(1) == "PageA", 15), "tile 1 not loaded");
-                // Navigate 0 types B into the main address box and loads it in the tile.
-                app.Send("Navigate\n0\n" + B);
-                Assert.True(Pump(() => app.Title(1) == "PageB", 15), "B not loaded");
-                // The Add button of the menu bar, at the main window's default size: yes, then OK.
+                // B typed into the main address box, then the Add button beside it (the main
+                // window has its default size): yes, then OK.
+                Run("xdotool", "mousemove 300 15 click 1 sleep 0.5 type --delay 20 " + B);
                 Run("xdotool", "mousemove 447 15 click 1");
                 PressReturnInTheBox();
                 PressReturnInTheBox();
                 Assert.Equal(new[] { B }, SavedUrls());
                 // The tile's own address list has it too: Down in its address box picks it.
-                app.Send("Navigate\n1\n" + A);
-                Assert.True(Pump(() => app.Title(1) == "PageA", 15), "A not loaded");
                 Run("xdotool", "mousemove 100 43 click 1 key Down");
                 Assert.True(Pump(() => (t = app.Title(1)) == "PageB", 15), "tile's list: " + t);
 
@@ -379,9 +376,9 @@ namespace MultiWinWeb.Tests
                 Run("xdotool", "mousemove 505 15 click 1 sleep 1 mousemove 560 43 click 1");
                 string box = "";
                 Assert.True(Pump(() => (box = Window("\"^MultiWinWeb[^ C]\"")) != "", 10), "no About box");
-                // Ctrl+C copies a message box's text.
-                Run("xdotool", "key --window " + box + " ctrl+c");
-                string text = Run("xclip", "-o -selection clipboard");
+                // Ctrl+C copies a message box's text, once the box takes keys.
+                string text = "";
+                Pump(() => { Run("xdotool", "key --window " + box + " ctrl+c"); return (text = Run("xclip", "-o -selection clipboard")) != ""; }, 10);
                 Run("xdotool", "key --window " + box + " Return");
                 Assert.Contains("MultiWinWeb    Version : " + FileVersionInfo.GetVersionInfo(app.Main.StartInfo.FileName).ProductVersion, text);
             }
