@@ -357,7 +357,7 @@ namespace MultiWinWeb.Tests
         {
             // Row 0 makes building the grid fail; ErrMsgTimeout closes each report after a second.
             bool seen = false;
-            var watch = Task.Run(() => { var sw = Stopwatch.StartNew(); while (!seen && sw.Elapsed.TotalSeconds < 60) { seen = Window("^MultiWinWeb$") != ""; } });
+            var watch = Task.Run(() => { var sw = Stopwatch.StartNew(); while (!seen && sw.Elapsed.TotalSeconds < 60) { seen = Window("^MultiWinWeb$") != ""; System.Threading.Thread.Sleep(100); } });
             using (var app = new App("", "<parameter><row>0</row><ErrMsgTimeout>1</ErrMsgTimeout></parameter>"))
             {
                 watch.Wait();
