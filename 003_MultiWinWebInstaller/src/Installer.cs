@@ -99,8 +99,8 @@ namespace MultiWinWeb_Installer {
                 MessageBox.Show("Error MakeShortCut.\r\n" + e.Message);
             } finally {
                 //COM解放
-                if(Marshal.IsComObject(shortcut)) Marshal.ReleaseComObject(shortcut);
-                if(Marshal.IsComObject(myShell)) Marshal.ReleaseComObject(myShell);
+                if(shortcut != null && Marshal.IsComObject(shortcut)) Marshal.ReleaseComObject(shortcut);
+                if(myShell != null && Marshal.IsComObject(myShell)) Marshal.ReleaseComObject(myShell);
             }
 
             return ret;

@@ -1,6 +1,8 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
 using System.Threading;
 using Xunit;
 using static WebSendMessage.WebSendMessage;
@@ -134,6 +136,49 @@ namespace MultiWinWeb.Tests
             Assert.Equal(a, AskUntil(WebMode.Get_URLNow, a));
             Click(100, 10, "sleep 0.5 key ctrl+a BackSpace Return");
             Assert.Equal("about:blank", AskUntil(WebMode.Get_URLNow, "about:blank"));
+        }
+
+        [Fact]
+        public void PinnedAddressWithoutTrailingSlash_IsLoadedOnce_AndKeptInBlankMode()
+        {
+            var port = new TcpListener(IPAddress.Loopback, 0);
+            port.Start();
+            string a = "http://127.0.0.1:" + ((IPEndPoint)port.LocalEndpoint).Port;
+            port.Stop();
+            int served = 0;
+            var http = new HttpListener();
+            http.Prefixes.Add(a + "/");
+            http.Start();
+            new Thread(() =>
+            {
+                try
+                {
+                    while (true)
+                    {
+                        var c = http.GetContext();
+                        Interlocked.Increment(ref served);
+                        byte[] b = System.Text.Encoding.UTF8.GetBytes("<html><head><title>Served</title></head><body></body></html>");
+                        c.Response.OutputStream.Write(b, 0, b.Length);
+                        c.Response.Close();
+                    }
+                }
+                catch { }
+            }) { IsBackground = true }.Start();
+            try
+            {
+                wsm.WebMessageURLFixed(h, Fixed.Re_Enter);
+                wsm.WebMessageURL(h, a);
+                Assert.Equal(a + "/", AskUntil(WebMode.Get_URLNow, a + "/"));
+                Thread.Sleep(3000);
+                Assert.Equal(1, served);
+
+                wsm.WebMessageURLFixed(h, Fixed.Blank);
+                wsm.WebMessageURL(h, a);
+                Assert.True(WebSendMessageTests.Pump(() => served == 2, 10));
+                Thread.Sleep(3000);
+                Assert.Equal(a + "/", Ask(WebMode.Get_URLNow));
+            }
+            finally { http.Close(); }
         }
 
         [Fact]

@@ -25,10 +25,11 @@ namespace ChildWebView2 {
 		/// コード エディターで変更しないでください。
 		/// </summary>
 		private void InitializeComponent() {
+			this.components = new System.ComponentModel.Container();
 			this.labIndex = new System.Windows.Forms.Label();
 			this.cmbUrl = new System.Windows.Forms.ComboBox();
 			this.web = new Microsoft.Web.WebView2.WinForms.WebView2();
-			this.ctMenu = new System.Windows.Forms.ContextMenuStrip();
+			this.ctMenu = new System.Windows.Forms.ContextMenuStrip(this.components);
 			this.menuBack = new System.Windows.Forms.ToolStripMenuItem();
 			this.menuForward = new System.Windows.Forms.ToolStripMenuItem();
 			this.menuStop = new System.Windows.Forms.ToolStripMenuItem();

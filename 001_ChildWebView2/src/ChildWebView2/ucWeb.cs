@@ -217,15 +217,18 @@ namespace ChildWebView2 {
 
 				// Re_Enter sends any other page back to the pinned address. Blank sends it to
 				// about:blank, and because that goes through url, about:blank then becomes the
-				// pinned address.
+				// pinned address. The pinned text is compared in the form the loaded address takes,
+				// so "http://host" matches "http://host/".
+				string urlFixed = _urlFixed;
+				try { urlFixed = new Uri(_urlFixed).AbsoluteUri; } catch { }
 				switch (Url_Fixed) {
 				case WebSendMessage.WebSendMessage.Fixed.Re_Enter:
-					if (cmbUrl.Text != _urlFixed) {
+					if (cmbUrl.Text != urlFixed) {
 						url = _urlFixed;
 					}
 					break;
 				case WebSendMessage.WebSendMessage.Fixed.Blank:
-					if (cmbUrl.Text != _urlFixed && cmbUrl.Text != "about:blank") {
+					if (cmbUrl.Text != urlFixed && cmbUrl.Text != "about:blank") {
 						url = "about:blank";
 					}
 					break;
