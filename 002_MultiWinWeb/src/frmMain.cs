@@ -736,39 +736,39 @@ namespace MultiWinWeb
                                         wsm.WebMessageAutoSubset(hExe[readCnt], sbUrl);
                                     }
                                 }
-
-                                // rowcol holds each tile's grid place, X as column and Y as row,
-                                // both 0-based. RowColToIndex searches it, so swapping entries
-                                // moves tiles without changing their index.
-                                this.rowcol[readCnt] = new Point();
-                                this.rowcol[readCnt].Y = i;
-                                this.rowcol[readCnt].X = j;
-
-                                this.menuIndexCmbI[readCnt] = new ToolStripComboBox();
-                                this.menuIndexCmbI[readCnt].Name = "RCC" + readCnt.ToString();
-                                this.menuIndexCmbI[readCnt].Size = new System.Drawing.Size(60, 22);
-                                this.menuIndexCmbI[readCnt].SelectedIndexChanged += new System.EventHandler(this.menuIndex_SelectedIndexChanged);
-                                this.menuIndexCmbI[readCnt].Tag = readCnt;
-                                this.menuIndexCmbI[readCnt].DropDownStyle = ComboBoxStyle.DropDownList;
-
-                                this.menuIndexItem[readCnt] = new ToolStripMenuItem();
-                                this.menuIndexItem[readCnt].DropDownItems.AddRange(new ToolStripItem[] { this.menuIndexCmbI[readCnt] });
-                                this.menuIndexItem[readCnt].Name = "RCI" + readCnt.ToString();
-                                this.menuIndexItem[readCnt].Size = new System.Drawing.Size(120, 22);
-                                this.menuIndexItem[readCnt].Text = String.Format("{0:D2}:{1},{2}", readCnt + 1, i + 1, j + 1);
-                                // The Tag holds the 1-based row and column, the same numbers shown
-                                // in the text. For example, "05:2,2" is the fifth tile of a 2 by 3
-                                // grid.
-                                this.menuIndexItem[readCnt].Tag = new int[] { i + 1, j + 1 };
-                                this.menuIndex.DropDownItems.AddRange(new ToolStripItem[] { this.menuIndexItem[readCnt] });
-                                readCnt++;
-                                this.menuSelectWin.Items.Add(string.Format("{0:D2}", readCnt));
-                                // The entry for place (i, j) is the number of rows and columns
-                                // from there to the bottom-right corner. With a 2 by 3 grid the
-                                // list runs [2,3], [2,2], [2,1], [1,3], [1,2], [1,1], so index 0
-                                // is always the full grid.
-                                this.menuWinMax.Items.Add(string.Format("[{0},{1}]", parm.row - i, parm.col - j));
                             }
+
+                            // rowcol holds each tile's grid place, X as column and Y as row,
+                            // both 0-based. RowColToIndex searches it, so swapping entries
+                            // moves tiles without changing their index.
+                            this.rowcol[readCnt] = new Point();
+                            this.rowcol[readCnt].Y = i;
+                            this.rowcol[readCnt].X = j;
+
+                            this.menuIndexCmbI[readCnt] = new ToolStripComboBox();
+                            this.menuIndexCmbI[readCnt].Name = "RCC" + readCnt.ToString();
+                            this.menuIndexCmbI[readCnt].Size = new System.Drawing.Size(60, 22);
+                            this.menuIndexCmbI[readCnt].SelectedIndexChanged += new System.EventHandler(this.menuIndex_SelectedIndexChanged);
+                            this.menuIndexCmbI[readCnt].Tag = readCnt;
+                            this.menuIndexCmbI[readCnt].DropDownStyle = ComboBoxStyle.DropDownList;
+
+                            this.menuIndexItem[readCnt] = new ToolStripMenuItem();
+                            this.menuIndexItem[readCnt].DropDownItems.AddRange(new ToolStripItem[] { this.menuIndexCmbI[readCnt] });
+                            this.menuIndexItem[readCnt].Name = "RCI" + readCnt.ToString();
+                            this.menuIndexItem[readCnt].Size = new System.Drawing.Size(120, 22);
+                            this.menuIndexItem[readCnt].Text = String.Format("{0:D2}:{1},{2}", readCnt + 1, i + 1, j + 1);
+                            // The Tag holds the 1-based row and column, the same numbers shown
+                            // in the text. For example, "05:2,2" is the fifth tile of a 2 by 3
+                            // grid.
+                            this.menuIndexItem[readCnt].Tag = new int[] { i + 1, j + 1 };
+                            this.menuIndex.DropDownItems.AddRange(new ToolStripItem[] { this.menuIndexItem[readCnt] });
+                            readCnt++;
+                            this.menuSelectWin.Items.Add(string.Format("{0:D2}", readCnt));
+                            // The entry for place (i, j) is the number of rows and columns
+                            // from there to the bottom-right corner. With a 2 by 3 grid the
+                            // list runs [2,3], [2,2], [2,1], [1,3], [1,2], [1,1], so index 0
+                            // is always the full grid.
+                            this.menuWinMax.Items.Add(string.Format("[{0},{1}]", parm.row - i, parm.col - j));
                         }
                     }
 
@@ -1540,6 +1540,8 @@ namespace MultiWinWeb
                 { return; }
 
                 string[] urls = this.GetChildUrlNow();
+                // This can run on a worker task, so each change to a control is made on the UI
+                // thread.
                 int count = 0;
                 foreach (string u in urls)
                 {
@@ -1581,7 +1583,7 @@ namespace MultiWinWeb
                                         int wf = RowColToIndex(wro, wrw);
                                         if (urls[wf] != "")         // urlあり発見
                                         {
-                                            menuIndexCmbI[wf].Text = string.Format("{0},{1}", r + 1, c + 1);
+                                            this.Invoke(new MethodInvoker(() => { menuIndexCmbI[wf].Text = string.Format("{0},{1}", r + 1, c + 1); }));
                                             fin = true;
                                             break;
                                         }
@@ -1596,7 +1598,7 @@ namespace MultiWinWeb
                     }
                     // The text picks an existing menuWinMax entry, since websControl added every
                     // [r,c] up to the full grid.
-                    menuWinMax.Text = string.Format("[{0},{1}]", row, col);
+                    this.Invoke(new MethodInvoker(() => { menuWinMax.Text = string.Format("[{0},{1}]", row, col); }));
                 }
                 else                            //  縦長
                 {
@@ -1632,7 +1634,7 @@ namespace MultiWinWeb
                                         int wf = RowColToIndex(wro, wrw);
                                         if (urls[wf] != "")         // urlあり発見
                                         {
-                                            menuIndexCmbI[wf].Text = string.Format("{0},{1}", c + 1, r + 1);
+                                            this.Invoke(new MethodInvoker(() => { menuIndexCmbI[wf].Text = string.Format("{0},{1}", c + 1, r + 1); }));
                                             fin = true;
                                             break;
                                         }
@@ -1645,7 +1647,7 @@ namespace MultiWinWeb
                         }
                         if (cnt >= count) { break; }
                     }
-                    menuWinMax.Text = string.Format("[{0},{1}]", col, row);
+                    this.Invoke(new MethodInvoker(() => { menuWinMax.Text = string.Format("[{0},{1}]", col, row); }));
                 }
 
                 // Selecting the WSize entry, when there is one, resizes the window for the new
@@ -1654,7 +1656,7 @@ namespace MultiWinWeb
                 {
                     if (itm.StartsWith(this.WOneSize))
                     {
-                        this.menuSelectWin.Text = itm;
+                        this.Invoke(new MethodInvoker(() => { this.menuSelectWin.Text = itm; }));
                         break;
                     }
                 }
@@ -1704,8 +1706,8 @@ namespace MultiWinWeb
                 // directory.
                 if (!Directory.Exists(fn.DirectoryName)) { filePath = string.Format(".\\{0}", fn.Name); }
 
-                // Loading opens an existing file; saving creates or truncates it. Errors are
-                // swallowed, so a failed load leaves the passed object unchanged.
+                // Loading opens an existing file; saving creates or truncates it. A failed load is
+                // ignored and leaves the passed object unchanged; a failed save is reported.
                 FileMode fm = FileMode.Create;
                 if (Load) { fm = FileMode.Open; }
                 fs = new FileStream(filePath, fm);
@@ -1718,6 +1720,7 @@ namespace MultiWinWeb
             catch (Exception exc)
             {
                 string tmp = exc.Message;
+                if (!Load) { MessageBoxTimer.MessageBoxTimer.Show(exc.Message, Application.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Error, parm.ErrMsgTimeout); }
                 return;
             }
             finally
@@ -1799,8 +1802,8 @@ namespace MultiWinWeb
                     if (readStr != "")
                     {
                         // The string is queued before the task check. When a task is already
-                        // running, its drain loop picks this message up instead of a second task
-                        // being started.
+                        // running, one more drain is chained after it, since its loop may have
+                        // just ended without seeing this message.
                         QueueMssage.Enqueue(readStr);
                         if (task == null
                             || task.Status == TaskStatus.RanToCompletion || task.Status == TaskStatus.Faulted || task.Status == TaskStatus.Canceled)
@@ -1809,6 +1812,10 @@ namespace MultiWinWeb
                             {
                                 MessageProcessing();
                             });
+                        }
+                        else
+                        {
+                            task = task.ContinueWith(t => MessageProcessing());
                         }
                     }
                 }
@@ -1938,6 +1945,9 @@ namespace MultiWinWeb
                     // then ends this pass, and anything still queued waits until the next received
                     // message starts a new task.
                     WebSendMessage.WebSendMessage.MultiWinMode mode = (WebSendMessage.WebSendMessage.MultiWinMode)Enum.Parse(typeof(WebSendMessage.WebSendMessage.MultiWinMode), sg[0]);
+                    // Each command runs on the UI thread, which owns the controls it changes.
+                    this.Invoke(new MethodInvoker(() =>
+                    {
                     switch (mode)
                     {
                         case WebSendMessage.WebSendMessage.MultiWinMode.Row_OnSize:
@@ -2334,10 +2344,11 @@ namespace MultiWinWeb
                                     c += sg[j] + "\n";
                                 }
                                 c = c.Trim('\n');
-                                wsm.WebMessageSubset(hExe[i - 1], u[0], u[1], u[2], u[3], c);
+                                if (i > 0) { wsm.WebMessageSubset(hExe[i - 1], u[0], u[1], u[2], u[3], c); }
                             }
                             break;
                     }
+                    }));
                 }
             }
             catch(Exception exc)

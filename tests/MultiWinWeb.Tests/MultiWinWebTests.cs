@@ -179,6 +179,20 @@ namespace MultiWinWeb.Tests
         }
 
         [Fact]
+        public void ATileWhoseWindowIsNeverFound_LeavesTheTilesAfterItWorking()
+        {
+            // The second tile's program opens no window, so frmMain stops looking for it after about 10 s.
+            string child = Path.Combine(Pages, "child.sh");
+            File.WriteAllText(child, "#!/bin/sh\ncase \"$1\" in *2\\[*) exec sleep 30;; esac\nexec mono '" + Path.Combine(Bin, "ChildWebView2.exe") + "' \"$1\"\n");
+            Run("chmod", "+x " + child);
+            using (var app = new App("V=1,3 " + A + " " + B + " " + C, "<parameter><_ChildExe>" + child + "</_ChildExe></parameter>"))
+            {
+                string t = null;
+                Assert.True(Pump(() => (t = app.Title(3)) == "PageC", 15), "tile 3: " + t);
+            }
+        }
+
+        [Fact]
         public void Navigate0_LoadsTheAddressInEveryTile_AndUF1BringsATileBackToIt()
         {
             using (var app = new App("V=1,2 UF=1 " + A + " " + B))
