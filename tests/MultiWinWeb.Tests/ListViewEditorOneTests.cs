@@ -1,3 +1,5 @@
+using System;
+using System.Reflection;
 using System.Windows.Forms;
 using Xunit;
 using LVE = ListViewEditorOne.ListViewEditorOne;
@@ -77,6 +79,54 @@ namespace MultiWinWeb.Tests
                 list.Data.Items[0][2].NumericUpDown.Value = 7;
                 Assert.True(list.ControlVisible(1, 1));
                 Assert.Equal("7", list.Items[0].SubItems[2].Text);
+            }
+        }
+
+        [Fact]
+        public void WithAnEarlierRowHidden_TheClickedRowOpensAndItsListRowGetsTheValue()
+        {
+            using (var form = new Form())
+            {
+                var list = NewList(form, 3);
+                list.Data.Items[0].Visible = false;
+                list.Data.Items[2][0].Mode = LVE.LVESubItemMode.Button;
+                form.Show();
+                list.DataToListView();
+                Application.DoEvents();
+
+                // A click on list row 0, column 1 opens Data row 1's text editor.
+                var down = new MouseEventArgs(MouseButtons.Left, 1, list.Columns[0].Width + 1, list.ColumnHeight + 1, 0);
+                typeof(Control).GetMethod("OnMouseDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(list, new object[] { down });
+                Assert.True(list.Data.Items[1][1].TextBox.Focused);
+
+                // Closing it, and SelectedReView of Data row 2, write to list rows 0 and 1.
+                list.Data.Items[1][1].TextBox.Text = "edited";
+                Assert.True(list.ControlVisible(2, 1));
+                Assert.Equal(new[] { "1", "edited", "10" }, Texts(list, 0));
+                list.Data.Items[2][2].NumericUpDown.Value = 7;
+                list.SelectedReView(2, 2);
+                Assert.Equal("7", list.Items[1].SubItems[2].Text);
+
+                // Building the list again keeps the form open and the button's font.
+                float size = list.Data.Items[2][0].Button.Font.Size;
+                list.DataToListView();
+                Assert.False(form.IsDisposed);
+                Assert.Equal(size, list.Data.Items[2][0].Button.Font.Size);
+            }
+        }
+
+        [Fact]
+        public void DateSelect_InMonthAndYearMode_GivesTheSelectedMonthAndYear()
+        {
+            // The 1st of the month is not a Sunday, the default StartWeek.
+            var first = new DateTime(DateTime.Now.Year, 1, 1);
+            if (first.DayOfWeek == DayOfWeek.Sunday) first = first.AddMonths(1);
+            using (var ds = new LVE.DateSelect { SelectMode = LVE.DateSelect.SelectDateMode.Month })
+            {
+                ds.SelectDateTime = first.AddDays(14);
+                Assert.Equal(first, ds.SelectDateTime);
+                ds.SelectMode = LVE.DateSelect.SelectDateMode.Year;
+                Assert.Equal(new DateTime(first.Year, 1, 1), ds.SelectDateTime);
             }
         }
     }

@@ -113,6 +113,11 @@ namespace ListViewEditorOne
             {
                 int XOffset, YOffset, WidthOffset, HeightOffset;
 
+                // DataToListView clears the columns while the old panels are still attached, and
+                // mono paints right then; a panel whose column is gone is not placed.
+                if (this.mColumnNumber >= Owner.Columns.Count)
+                    return;
+
                 XOffset = 2 ;
                 WidthOffset = -3;
                 HeightOffset = 6;
@@ -166,7 +171,7 @@ namespace ListViewEditorOne
                 int col;
                 // The panel's left edge is the sum of the widths of all columns before
                 // ColumnNumber. After the loop, col equals ColumnNumber, so the width below is
-                // taken from that column. ColumnNumber must be a valid column index.
+                // taken from that column.
                 for (col = 0; col < this.mColumnNumber; col++)
                 {
                     ColumnX += Owner.Columns[col].Width;
@@ -919,9 +924,10 @@ namespace ListViewEditorOne
                     case LVESubItemMode.Button:
                         this.Button.Dock = System.Windows.Forms.DockStyle.Fill;
                         this.Button.BackColor = System.Drawing.SystemColors.Control;
-                        // Each call makes the font 0.8 point smaller. Building the panels again on
-                        // the same Button keeps shrinking it.
-                        this.Button.Font = new System.Drawing.Font(this.Button.Font.Name, this.Button.Font.Size - 0.8f);
+                        // The font is made 0.8 point smaller once, while the Button is in no panel
+                        // yet. Building the panels again moves it from its old panel unchanged.
+                        if (this.Button.Parent == null)
+                            this.Button.Font = new System.Drawing.Font(this.Button.Font.Name, this.Button.Font.Size - 0.8f);
 
                         cPanel.Controls.Add(this.Button);
                         cPanel.ControlVisibleOnly = true;
@@ -1647,8 +1653,8 @@ namespace ListViewEditorOne
             }
             /// <summary>
             /// The third combo is rebuilt for the selected year and month, and index 0 is selected.
-            /// Tag stores the base date: the 1st of the month in Day mode, otherwise the start of
-            /// the week that contains the 1st. getDate relies on this value.
+            /// Tag stores the base date: the start of the week that contains the 1st in Week mode,
+            /// otherwise the 1st of the month. getDate relies on this value.
             /// </summary>
             private void SetupCombBoxWeek()
             {
@@ -1691,8 +1697,8 @@ namespace ListViewEditorOne
                         w++;
                     } while (sd < dend);
 
-                    //通常各週では指定週の開始日付を
-                    this.cmbWeek.Tag = getStartDate(d);
+                    //通常各週では指定週の開始日付を（年・月指定では月の1日）
+                    this.cmbWeek.Tag = this._SelectMode == SelectDateMode.Week ? getStartDate(d) : d;
                     this.cmbWeek.SelectedIndex = 0;
                 }
 
@@ -1829,7 +1835,7 @@ namespace ListViewEditorOne
                 DateTime ret = this._SelectDateTime.Date;
                 try
                 {
-                    DateTime dt = (DateTime)this.cmbWeek.Tag;//週の開始日
+                    DateTime dt = (DateTime)this.cmbWeek.Tag;//週の開始日（年・月指定では月の1日）
                     int y = dt.Year;
                     int m = dt.Month;
 
@@ -2728,7 +2734,9 @@ namespace ListViewEditorOne
             {
                 foreach (LVEControlPanel cntrl in this.Controls)
                 {
-                    if (cntrl.RowNumber == row && cntrl.ColumnNumber == col)
+                    // row is the view row, so it is matched with the panel's list item, not with
+                    // RowNumber, which counts hidden Data rows.
+                    if (cntrl.OwnerListItem.Index == row && cntrl.ColumnNumber == col)
                     {
                         // Always-visible panels (check box, button, dialog) are already shown and
                         // take the click themselves, so they are not switched into edit mode.
@@ -2754,8 +2762,8 @@ namespace ListViewEditorOne
         }
         /// <summary>
         /// Every open editor's value is written into the matching list subitem, and its panel is
-        /// closed. Focus mode is always cleared, even when nothing was open. The list item is
-        /// indexed with the panel's RowNumber.
+        /// closed. Focus mode is always cleared, even when nothing was open. The list item is the
+        /// panel's OwnerListItem; RowNumber indexes Data only.
         /// </summary>
         private void SelectedOff()
         {
@@ -2765,7 +2773,7 @@ namespace ListViewEditorOne
                 {
                     int col = cntrl.ColumnNumber;
                     int row = cntrl.RowNumber;
-                    this.Items[row].SubItems[col].Text = this.Data.Items[row][col].Text;
+                    cntrl.OwnerListItem.SubItems[col].Text = this.Data.Items[row][col].Text;
                     cntrl.ControlVisible = false;
                 }
             }
@@ -2773,7 +2781,8 @@ namespace ListViewEditorOne
         }
         /// <summary>
         /// Copies one cell's editor value to the list text without closing the editor. It does so
-        /// only if a panel exists for that row and column.
+        /// only if a panel exists for that row and column. row is the Data row; the list row is
+        /// the panel's OwnerListItem.
         /// </summary>
         public void SelectedReView(int row,int col)
         {
@@ -2783,7 +2792,7 @@ namespace ListViewEditorOne
                 int row1 = cntrl.RowNumber;
                 if (row == row1 && col == col1)
                 {
-                    this.Items[row1].SubItems[col1].Text = this.Data.Items[row1][col1].Text;
+                    cntrl.OwnerListItem.SubItems[col1].Text = this.Data.Items[row1][col1].Text;
                 }
             }
         }
@@ -2832,9 +2841,11 @@ namespace ListViewEditorOne
         public void DataToListViewItems()
         {
             // Panels and items are rebuilt from scratch on every call. Controls.Clear removes the
-            // old panels; editor controls kept in Data are re-added to new panels by SetLVECPanel.
+            // old panels; editor controls kept in Data are re-added to new panels by SetLVECPanel,
+            // and the old panels they left empty are disposed below.
             this.EndUpdate(); //20210323
 
+            LVEControlPanel[] oldPanels = this.Controls.OfType<LVEControlPanel>().ToArray();
             this.Controls.Clear();
             this.Items.Clear();
 
@@ -3041,6 +3052,10 @@ namespace ListViewEditorOne
                 }
                 irow++;
             }
+            foreach (LVEControlPanel p in oldPanels)
+            {
+                if (p.Controls.Count == 0) { p.Dispose(); }
+            }
             // Positions the new panels immediately, without waiting for the next WM_PAINT.
             this.PaintListViewControls();
             this.Update(); //20210323
@@ -3115,8 +3130,8 @@ namespace ListViewEditorOne
             this.timerNextKey.Enabled = true;
         }
         /// <summary>
-        /// Returns true only when the next editor was opened immediately. On the Tab path it
-        /// returns false even though a move is queued. If no editor has focus, nothing happens.
+        /// Returns true when the next editor was opened immediately or, on the Tab path, when the
+        /// move is queued. If no editor has focus, nothing happens.
         /// </summary>
         private bool Control_NextVisible()
         {
@@ -3131,6 +3146,7 @@ namespace ListViewEditorOne
                     this.CtrlVisibleRow = row;
                     this.CtrlVisibleCol = col;
                     this.timerFocus.Enabled = true;
+                    Flg = true;
                 }
                 else
                 {
