@@ -270,7 +270,18 @@ namespace MultiWinWeb.Tests
             Assert.True(Pump(() => { Run("xdotool", "key --window " + box + " Return"); return Window("^MultiWinWeb$") != box; }, 10), "the box stays");
         }
 
-        static string[] SavedUrls() => XDocument.Load(XmlPath).Root.Element("urls").Elements().Select(e => e.Value).ToArray();
+        /// <summary>The saved address list as one line each; the file is saved after the last box closes, so it is waited for.</summary>
+        static string SavedUrls(string expected)
+        {
+            string urls = null;
+            Pump(() =>
+            {
+                try { urls = string.Join("\n", XDocument.Load(XmlPath).Root.Element("urls").Elements().Select(e => e.Value)); }
+                catch { }  // being written
+                return urls == expected;
+            }, 10);
+            return urls;
+        }
 
         [Fact]
         public void AddButton_LeftClickSavesTheTypedAddressForEveryTile_RightClickRemovesIt()
@@ -285,7 +296,7 @@ namespace MultiWinWeb.Tests
                 Run("xdotool", "mousemove 447 15 click 1");
                 PressReturnInTheBox();
                 PressReturnInTheBox();
-                Assert.Equal(new[] { B }, SavedUrls());
+                Assert.Equal(B, SavedUrls(B));
                 // The tile's own address list has it too: Down in its address box picks it.
                 Run("xdotool", "mousemove 100 43 click 1 key Down");
                 Assert.True(Pump(() => (t = app.Title(1)) == "PageB", 15), "tile's list: " + t);
@@ -293,7 +304,7 @@ namespace MultiWinWeb.Tests
                 Run("xdotool", "mousemove 447 15 click 3");
                 PressReturnInTheBox();
                 PressReturnInTheBox();
-                Assert.Empty(SavedUrls());
+                Assert.Equal("", SavedUrls(""));
             }
         }
 
@@ -408,8 +419,9 @@ namespace MultiWinWeb.Tests
                 app.Send("MultiWinSubSetURL\n1\n" + dll + "\n" + type + "\nweb\nNoArgs");
                 Assert.True(Pump(() => app.Title(1) == "NoArgs", 15), "NoArgs did not run");
                 app.Send("MultiWinSubSetURL\n1\n" + dll + "\n" + type + "\nweb\nRecord\n" + file + "\nsecond line");
-                Assert.True(Pump(() => File.Exists(file), 15), "Record did not run");
-                Assert.Equal("Microsoft.Web.WebView2.WinForms.WebView2\nsecond line", File.ReadAllText(file));
+                // The file exists as soon as the plug-in starts writing it, so its text is waited for.
+                string text = null;
+                Assert.True(Pump(() => File.Exists(file) && (text = File.ReadAllText(file)) == "Microsoft.Web.WebView2.WinForms.WebView2\nsecond line", 15), "Record: " + text);
             }
         }
     }
