@@ -96,8 +96,21 @@ namespace MultiWinWeb.Tests
             public string Url(int tile) => Ask("MultiWinGetNowURL", tile.ToString());
             public string Js(int tile, string script) => Ask("MultiWinGetJS", tile + "\n" + script);
 
-            /// <summary>The numbers of the tiles whose windows can be seen, comma-separated.</summary>
-            public string Shown() => string.Join(",", Enumerable.Range(1, Xml.HandleChild.Length).Where(t => Run("xwininfo", "-id " + Xml.HandleChild[t - 1]).Contains("IsViewable")));
+            /// <summary>
+            /// The numbers of the tiles whose windows can be seen, comma-separated, once two looks half a
+            /// second apart agree: a layout shows and hides the tiles on its way, each tile in its own time.
+            /// </summary>
+            public string Shown()
+            {
+                string now = null, last;
+                do
+                {
+                    last = now;
+                    System.Threading.Thread.Sleep(last == null ? 0 : 500);
+                    now = string.Join(",", Enumerable.Range(1, Xml.HandleChild.Length).Where(t => Run("xwininfo", "-id " + Xml.HandleChild[t - 1]).Contains("IsViewable")));
+                } while (now != last);
+                return now;
+            }
 
             /// <summary>A tile's window on the screen: its left edge and its width.</summary>
             public int[] Geometry(int tile)
