@@ -102,12 +102,13 @@ namespace MultiWinWeb.Tests
             /// </summary>
             public string Shown()
             {
-                string now = null, last;
+                Func<string> look = () => string.Join(",", Enumerable.Range(1, Xml.HandleChild.Length).Where(t => Run("xwininfo", "-id " + Xml.HandleChild[t - 1]).Contains("IsViewable")));
+                string last, now = look();
                 do
                 {
                     last = now;
-                    System.Threading.Thread.Sleep(last == null ? 0 : 500);
-                    now = string.Join(",", Enumerable.Range(1, Xml.HandleChild.Length).Where(t => Run("xwininfo", "-id " + Xml.HandleChild[t - 1]).Contains("IsViewable")));
+                    System.Threading.Thread.Sleep(500);
+                    now = look();
                 } while (now != last);
                 return now;
             }
