@@ -123,7 +123,7 @@ namespace ChildWebView2 {
 			}
 		}
 
-		public string GetHtml { get { string jsElement = "document.documentElement.outerHTML;"; return InvokeScript("eval", jsElement); } }
+		public string GetHtml { get { return InvokeScript("eval", "document.documentElement.outerHTML;"); } }
 		public string GetTitle { get { return InvokeScript("eval", new String[] { "javascript: function ps() { return '' + document.title }; ps();" }); } }
 
 		public string UserAgent {
