@@ -450,9 +450,9 @@ namespace ChildWebView2 {
 		private void web_PreviewKeyDown(object sender, System.Windows.Forms.PreviewKeyDownEventArgs e) {
 			try {
 				// Left arrow goes back; right arrow goes forward.
-				if (e.KeyValue == 0x25) {
+				if (e.KeyCode == Keys.Left) {
 					web.GoBack();
-				} else if (e.KeyValue == 0x27) {
+				} else if (e.KeyCode == Keys.Right) {
 					web.GoForward();
 				}
 			} catch { }
