@@ -248,7 +248,7 @@ namespace ChildWebView2 {
 
 		private void cmbUrl_KeyPress(object sender, System.Windows.Forms.KeyPressEventArgs e) {
 			try {
-				if (e.KeyChar == '\r' || e.KeyChar == '\r') {
+				if (e.KeyChar == '\r') {
 					if (cmbUrl.Text.Trim() == "") { cmbUrl.Text = "about:blank"; }
 					// Entering the current address reloads it, and an empty box loads about:blank.
 					if (url == cmbUrl.Text) {
