@@ -104,68 +104,67 @@ namespace ListViewEditorOne
                 this.Bound(Owner, LVECommon.GetScrollPos(Owner.Handle, LVECommon.SB_HORZ));
             }
             /// <summary>
-            /// Each offset changes a different edge than its name suggests: XOffset is added to
-            /// Top, WidthOffset to Height, HeightOffset to Left and YOffset to Width. For example,
-            /// in the default mode a cell at item top 40, height 17, column start 60 and width 80,
-            /// with no scroll, gives Top 42, Height 14, Left 66, Width 74.
+            /// Each adjustment is added to the edge it names. For example, in the default mode a
+            /// cell at item top 40, height 17, column start 60 and width 80, with no scroll, gives
+            /// Top 42, Height 14, Left 66, Width 74.
             /// </summary>
             public void Bound(System.Windows.Forms.ListView Owner, int LeftOffset)
             {
-                int XOffset, YOffset, WidthOffset, HeightOffset;
+                int TopAdjust, WidthAdjust, HeightAdjust, LeftAdjust;
 
                 // DataToListView clears the columns while the old panels are still attached, and
                 // mono paints right then; a panel whose column is gone is not placed.
                 if (this.mColumnNumber >= Owner.Columns.Count)
                     return;
 
-                XOffset = 2 ;
-                WidthOffset = -3;
-                HeightOffset = 6;
-                YOffset = -6 ;
+                TopAdjust = 2 ;
+                HeightAdjust = -3;
+                LeftAdjust = 6;
+                WidthAdjust = -6 ;
 
                 if (this.SubItemMode == LVESubItemMode.ComboBox)
                 {
-                    XOffset = 0;
-                    WidthOffset = -1;
-                    HeightOffset = 2;
-                    YOffset = -1 ;
+                    TopAdjust = 0;
+                    HeightAdjust = -1;
+                    LeftAdjust = 2;
+                    WidthAdjust = -1 ;
                 }
                 else if (this.SubItemMode == LVESubItemMode.CheckBox)
                 {
-                    XOffset = 1;
-                    WidthOffset = -2;
+                    TopAdjust = 1;
+                    HeightAdjust = -2;
                 }
                 else if (this.SubItemMode == LVESubItemMode.DateTimePicker)
                 {
-                    XOffset = 0 ;
-                    WidthOffset = 0 ;
-                    HeightOffset = 0 ;
-                    YOffset = 0 ;
+                    TopAdjust = 0 ;
+                    HeightAdjust = 0 ;
+                    LeftAdjust = 0 ;
+                    WidthAdjust = 0 ;
                 }
                 else if (this.SubItemMode == LVESubItemMode.Button )
                 {
-                    XOffset = 0;
-                    WidthOffset = 0;
-                    HeightOffset = 0;
-                    YOffset = 0;
+                    TopAdjust = 0;
+                    HeightAdjust = 0;
+                    LeftAdjust = 0;
+                    WidthAdjust = 0;
                 }
                 else if (this.SubItemMode == LVESubItemMode.DateSelect)
                 {
-                    XOffset = 0; ;
-                    WidthOffset = -1;
-                    HeightOffset = 2;
-                    YOffset = -1;
+                    TopAdjust = 0; ;
+                    HeightAdjust = -1;
+                    LeftAdjust = 2;
+                    WidthAdjust = -1;
                 }
                 else if (this.SubItemMode == LVESubItemMode.Dialog)
                 {
-                    XOffset = 0; ;
-                    WidthOffset = 0;
-                    HeightOffset = 0;
-                    YOffset = 0;
+                    TopAdjust = 0; ;
+                    HeightAdjust = 0;
+                    LeftAdjust = 0;
+                    WidthAdjust = 0;
                 }
 
-                this.Top = this.mOwnerListItem.Bounds.Top + XOffset;
-                this.Height = this.mOwnerListItem.Bounds.Height + WidthOffset;
+                this.Top = this.mOwnerListItem.Bounds.Top + TopAdjust;
+                this.Height = this.mOwnerListItem.Bounds.Height + HeightAdjust;
 
                 int ColumnX = 0;
                 int col;
@@ -179,8 +178,8 @@ namespace ListViewEditorOne
 
                 // LeftOffset is the horizontal scroll position. Subtracting it keeps the panel
                 // aligned with the column when the list is scrolled sideways.
-                this.Left = ColumnX - LeftOffset + HeightOffset;
-                this.Width = Owner.Columns[col].Width + YOffset;
+                this.Left = ColumnX - LeftOffset + LeftAdjust;
+                this.Width = Owner.Columns[col].Width + WidthAdjust;
 
                 // The combo box is taken out of docking and placed 2 pixels above the panel top,
                 // filling the panel's size. This assumes the panel's only child is a ComboBox.
