@@ -1554,40 +1554,40 @@ namespace ListViewEditorOne
                 this.cmbWeek.TabStop = true;
                 this.cmbWeek.Visible = true;
 
-                float[] func = new float[] { };
+                float[] widths = new float[] { };
 
                 switch (this._SelectMode)
                 {
                     case SelectDateMode.Year:
-                        func = new float[] { 100f, 0, 0 };
+                        widths = new float[] { 100f, 0, 0 };
                         this.cmbMonth.TabStop = false;
                         this.cmbMonth.Visible = false;
                         this.cmbWeek.TabStop = false;
                         this.cmbWeek.Visible = false;
                         break;
                     case SelectDateMode.Month:
-                        func = new float[] { 50f, 50f, 0 };
+                        widths = new float[] { 50f, 50f, 0 };
                         this.cmbWeek.TabStop = false;
                         this.cmbWeek.Visible = false;
                         break;
                     case SelectDateMode.Week:
-                        func = new float[] { 30, 20, 50 };
+                        widths = new float[] { 30, 20, 50 };
                         break;
                     case SelectDateMode.Day:
-                        func = new float[] { 35, 25, 40 };
+                        widths = new float[] { 35, 25, 40 };
                         break;
                 }
 
                 //指定されている場合はデフォルト値より優先
                 if (!this.ColWidthAuto)
                 {
-                    func = new float[] { this.ColWidthYear , this.ColWidthMonth , this.ColWidthWeek  };
+                    widths = new float[] { this.ColWidthYear , this.ColWidthMonth , this.ColWidthWeek  };
                 }
 
                 //-------------------------------------------
                 for (int i = 0; i < this.baseLayout.ColumnCount; i++)
                 {
-                    this.baseLayout.ColumnStyles[i] = new System.Windows.Forms.ColumnStyle(System.Windows.Forms.SizeType.Percent, func[i]);
+                    this.baseLayout.ColumnStyles[i] = new System.Windows.Forms.ColumnStyle(System.Windows.Forms.SizeType.Percent, widths[i]);
                 }
 
                 this.SetupCombBoxYear();
