@@ -2291,8 +2291,7 @@ namespace ListViewEditorOne
             //フォントをStringに最小限の表記で変換する　20210322
             public string FontToStringMin(System.Drawing.Font f)
             {
-                string ret = string.Format("{0}, {1}", f.Name, f.Size);
-                return ret;
+                return string.Format("{0}, {1}", f.Name, f.Size);
             }
 
             //stringからフォントに変換する
@@ -2354,9 +2353,7 @@ namespace ListViewEditorOne
                     System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Stop);
                 }
 
-                System.Drawing.Font f = new System.Drawing.Font(Name, Size, Style, Unit, GdiCharSet, GdiVerticalFont);
-
-                return f;
+                return new System.Drawing.Font(Name, Size, Style, Unit, GdiCharSet, GdiVerticalFont);
             }
 
             #endregion
