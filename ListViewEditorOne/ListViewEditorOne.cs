@@ -2553,9 +2553,9 @@ namespace ListViewEditorOne
             {
                 int len = this.lstHeader.ColumnHeight;
 
-                for (int col = 0; col < this.Items.Count; col++)
+                for (int row = 0; row < this.Items.Count; row++)
                 {
-                    len += this.Items[col].Bounds.Height;
+                    len += this.Items[row].Bounds.Height;
                 }
 
                 return len + this.ListHeightWidthOffset;
