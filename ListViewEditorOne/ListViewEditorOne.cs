@@ -528,8 +528,8 @@ namespace ListViewEditorOne
             {
                 for (int i = 0; i < AddCount; i++)
                 {
-                    LVESubItem NewRow = new LVESubItem();
-                    this.Add(NewRow);
+                    LVESubItem NewSubItem = new LVESubItem();
+                    this.Add(NewSubItem);
                 }
             }
             public void Add(LVESubItem SubItem)
