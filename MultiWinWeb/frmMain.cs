@@ -995,8 +995,7 @@ namespace MultiWinWeb
         {
             Size borderSize = SystemInformation.FrameBorderSize;
             // Tiles start below the menu, so the vertical offset is the menu height.
-            int tmp = this.menu.Height;
-            return tmp;
+            return this.menu.Height;
         }
 
         /// <summary>
