@@ -1718,7 +1718,6 @@ namespace MultiWinWeb
             }
             catch (Exception exc)
             {
-                string tmp = exc.Message;
                 if (!Load) { MessageBoxTimer.MessageBoxTimer.Show(exc.Message, Application.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Error, parm.ErrMsgTimeout); }
                 return;
             }
