@@ -196,8 +196,7 @@ namespace MultiWinWeb
                             }
                             else if (argData.StartsWith("S=") || argData.StartsWith("AS="))
                             {
-                                int tmp = argData.IndexOf("=") + 1;
-                                argss = argData.Substring(tmp).Split(',');
+                                argss = argData.Substring(argData.IndexOf("=") + 1).Split(',');
                                 if (argss.Length == 2)
                                 {
                                     int x = 0, y = 0;
