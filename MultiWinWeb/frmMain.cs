@@ -1572,12 +1572,12 @@ namespace MultiWinWeb
                             if (urls[ifrm] == "")               // 空き検出
                             {
                                 fin = false;
-                                for (int cc = 0; cc < parm.row; cc++)
+                                for (int rr = 0; rr < parm.row; rr++)
                                 {
-                                    for (int rr = 0; rr < parm.col; rr++)
+                                    for (int cc = 0; cc < parm.col; cc++)
                                     {
-                                        int wrw = parm.col - 1 - rr;
-                                        int wro = parm.row - 1 - cc;
+                                        int wrw = parm.col - 1 - cc;
+                                        int wro = parm.row - 1 - rr;
                                         int wf = RowColToIndex(wro, wrw);
                                         if (urls[wf] != "")         // urlあり発見
                                         {
