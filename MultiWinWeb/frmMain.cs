@@ -1576,9 +1576,9 @@ namespace MultiWinWeb
                                 {
                                     for (int cc = 0; cc < parm.col; cc++)
                                     {
-                                        int wrw = parm.col - 1 - cc;
+                                        int wco = parm.col - 1 - cc;
                                         int wro = parm.row - 1 - rr;
-                                        int wf = RowColToIndex(wro, wrw);
+                                        int wf = RowColToIndex(wro, wco);
                                         if (urls[wf] != "")         // urlあり発見
                                         {
                                             this.Invoke(new MethodInvoker(() => { menuIndexCmbI[wf].Text = string.Format("{0},{1}", r + 1, c + 1); }));
@@ -1627,9 +1627,9 @@ namespace MultiWinWeb
                                 {
                                     for (int rr = 0; rr < parm.row; rr++)
                                     {
-                                        int wrw = parm.col - 1 - cc;
+                                        int wco = parm.col - 1 - cc;
                                         int wro = parm.row - 1 - rr;
-                                        int wf = RowColToIndex(wro, wrw);
+                                        int wf = RowColToIndex(wro, wco);
                                         if (urls[wf] != "")         // urlあり発見
                                         {
                                             this.Invoke(new MethodInvoker(() => { menuIndexCmbI[wf].Text = string.Format("{0},{1}", c + 1, r + 1); }));
