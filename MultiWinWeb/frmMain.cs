@@ -1866,24 +1866,24 @@ namespace MultiWinWeb
                 try { Uri u = new Uri(text); }
                 catch { return; }
 
-                int Org = 1;
+                int mode = 1;
                 if (this.InvokeRequired)
                 {
                     this.Invoke(new MethodInvoker(() =>
                     {
-                        Org = menuClipboard.SelectedIndex;
+                        mode = menuClipboard.SelectedIndex;
                     }));
                 }
                 else
                 {
-                    Org = menuClipboard.SelectedIndex;
+                    mode = menuClipboard.SelectedIndex;
                 }
 
                 // Mode 1 puts the address into the first tile whose current address is empty,
                 // where about:blank counts as empty, and stops. If every tile is busy, and in any
                 // other mode, the choice falls through to the frmIndex dialog, whose SelectIndex
                 // is used as a 0-based tile index.
-                if (Org == 1)
+                if (mode == 1)
                 {
                     for (int i = 0; i < hExe.Length; i++)
                     {
