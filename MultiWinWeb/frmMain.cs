@@ -671,7 +671,7 @@ namespace MultiWinWeb
                     menuSelectWin.SelectedIndex = 0;
                     menuWinMax.Items.Clear();
 
-                    int readCnt = 0;
+                    int readCnt;
 
                     readCnt = 0;
                     for (int i = 0; i < parm.row; i++)
