@@ -808,7 +808,6 @@ namespace MultiWinWeb
                 // below.
                 WinMaxTestToInt(this.menuWinMax.Text, out maxRow, out maxCol);
                 Size frmSize = this.ClientSize;
-                Size borderSize = SystemInformation.FrameBorderSize;
                 int startX = 0;
                 int OffsetY = OffsetH();
                 int startY = 1;
@@ -992,7 +991,6 @@ namespace MultiWinWeb
 
         int OffsetH()
         {
-            Size borderSize = SystemInformation.FrameBorderSize;
             // Tiles start below the menu, so the vertical offset is the menu height.
             return this.menu.Height;
         }
