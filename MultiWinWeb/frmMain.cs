@@ -806,7 +806,7 @@ namespace MultiWinWeb
                 int maxRow, maxCol;
                 // Only the first maxRow rows and maxCol columns are shown; the rest are hidden
                 // below.
-                WinMaxTestToInt(this.menuWinMax.Text, out maxRow, out maxCol);
+                WinMaxTextToInt(this.menuWinMax.Text, out maxRow, out maxCol);
                 Size frmSize = this.ClientSize;
                 int startX = 0;
                 int OffsetY = OffsetH();
@@ -999,7 +999,7 @@ namespace MultiWinWeb
         /// "[2,3]" gives 2 rows and 3 columns. Missing parts keep the full grid size. A part that
         /// is present but not a number becomes 0, because TryParse writes 0 when it fails.
         /// </summary>
-        void WinMaxTestToInt(string Text, out int rowMax, out int colMax)
+        void WinMaxTextToInt(string Text, out int rowMax, out int colMax)
         {
             rowMax = parm.row;
             colMax = parm.col;
@@ -1195,7 +1195,7 @@ namespace MultiWinWeb
                 if (menuSelectWin.Text.StartsWith(WOneSize))
                 {
                     int mRow, mCol;
-                    WinMaxTestToInt(menuWinMax.Text, out mRow, out mCol);
+                    WinMaxTextToInt(menuWinMax.Text, out mRow, out mCol);
 
                     int w = 0, h = 0;
                     w += SystemInformation.FrameBorderSize.Width * 2;
